@@ -15,6 +15,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using aspNetMime;
+using Header = aspNetMime.Header;
 #endregion Using Directives
 
 #region aspNetPOP3 namespace
@@ -175,7 +176,7 @@ namespace aspNetPOP3
 				// the download continues.
 				if (synchronizingObject != null)
 				{
-					synchronizingObject.BeginInvoke(downloadHeaders, new object[] { e.Text });
+					synchronizingObject.BeginInvoke(downloadHeaders, new object[] { this, e });
 				}
 				else
 				{
@@ -208,7 +209,7 @@ namespace aspNetPOP3
 			{
 				if (synchronizingObject != null)
 				{
-					synchronizingObject.BeginInvoke(downloadHeadersRow, new object[] { e.Text, e.HeaderRow });
+					synchronizingObject.BeginInvoke(downloadHeadersRow, new object[] { this, e });
 				}
 				else
 				{
@@ -241,7 +242,7 @@ namespace aspNetPOP3
 			{
 				if (synchronizingObject != null)
 				{
-					synchronizingObject.BeginInvoke(downloadMessage, new object[] { e.Message, e.Text });
+					synchronizingObject.BeginInvoke(downloadMessage, new object[] { this, e });
 				}
 				else
 				{
@@ -274,7 +275,7 @@ namespace aspNetPOP3
 			{
 				if (synchronizingObject != null)
 				{
-					synchronizingObject.BeginInvoke(downloadMessageRow, new object[] { e.Message, e.MessageRow, e.Text });
+					synchronizingObject.BeginInvoke(downloadMessageRow, new object[] { this, e });
 				}
 				else
 				{
@@ -306,7 +307,7 @@ namespace aspNetPOP3
 			{
 				if (synchronizingObject != null)
 				{
-					synchronizingObject.BeginInvoke(serverResponse, new object[] { e.Command, e.Data, e.DataCount });
+					synchronizingObject.BeginInvoke(serverResponse, new object[] { this, e });
 				}
 				else
 				{
@@ -2199,7 +2200,7 @@ namespace aspNetPOP3
 			IPAddress remoteIPAddress = this.GetIPAddressFromHostname(hostname);
 			IPEndPoint remoteEp = new IPEndPoint(remoteIPAddress, port);
 			socket = proxyObject.CreateConnection(this);
-			socket.ProxyUsername(hostname);
+			socket.ProxyUsername = hostname;
 			// The same TimeOut, in milliseconds (default 30000), applies to both sending and
 			// receiving, so a silent server makes a read fail after that time.
 			socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, timeOut);

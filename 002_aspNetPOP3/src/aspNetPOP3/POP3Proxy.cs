@@ -221,16 +221,16 @@ namespace aspNetPOP3
 		{
 			// The socket is always IPv4 TCP, whatever address the proxy host resolves to.
 			PopProxySocket ret = new PopProxySocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-			ret.ProxyAuthentication(this.Authentication);
-			ret.ProxyEnabled(this.Enabled);
-			ret.ProxyPassword(this.Password);
+			ret.ProxyAuthentication = this.Authentication;
+			ret.ProxyEnabled = this.Enabled;
+			ret.ProxyPassword = this.Password;
 			// This can throw for an empty server, a port below 1, or a failed lookup, after the
 			// socket has already been created.
-			ret.ProxyEndPoint(GetProxyEndPoint());
-			ret.ProxyType(this.Type);
-			ret.UseDomainName(this.UseRemoteDNS);
-			ret.ProxyUsername(this.Username);
-			ret.Pop3Session(parent);
+			ret.ProxyEndPoint = GetProxyEndPoint();
+			ret.ProxyType = this.Type;
+			ret.UseDomainName = this.UseRemoteDNS;
+			ret.DestinationHost = this.Username;
+			ret.Pop3Session = parent;
 			return ret;
 		}
 		#endregion Friend Methods
