@@ -197,12 +197,18 @@ namespace aspNetMime
 
 		private Header GetHeader(MimeKit.HeaderId id)
 		{
-			int index = message.Headers.IndexOf(id);
+			// MimeKit keeps the Content-* headers with the body entity, not with the message.
+			MimeKit.HeaderList headers = message.Headers;
+			if ((headers.IndexOf(id) < 0) && (message.Body != null))
+			{
+				headers = message.Body.Headers;
+			}
+			int index = headers.IndexOf(id);
 			if (index < 0)
 			{
 				return null;
 			}
-			return new Header(message.Headers[index].Value.Trim());
+			return new Header(headers[index].Value.Trim());
 		}
 
 		private static Exception Refuse()
