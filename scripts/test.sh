@@ -10,13 +10,24 @@ if ! dotnet build Telrino.slnx -c Release -nologo -v q -clp:ErrorsOnly > "$log" 
 	echo "0 passed, 1 failed"
 	exit 1
 fi
+cleanup=""
+trap 'eval "$cleanup"' EXIT
 if [ -z "${DISPLAY:-}" ]; then
 	Xvfb :97 -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
 	xvfb_pid=$!
-	trap 'kill $xvfb_pid 2>/dev/null' EXIT
+	cleanup="$cleanup kill $xvfb_pid 2>/dev/null;"
 	export DISPLAY=:97
 	sleep 1
 fi
+# A fresh database with the schema for this run (its own name, so parallel runs don't meet);
+# the tests find its connection string in ONTIME_TEST_CONSTRING.
+test_db="ontime_test_$$"
+if ! ONTIME_TEST_CONSTRING=$(bash scripts/db.sh "$test_db"); then
+	echo "0 passed, 1 failed"
+	exit 1
+fi
+export ONTIME_TEST_CONSTRING
+cleanup="$cleanup runuser -u postgres -- psql -q -d postgres -c 'DROP DATABASE IF EXISTS \"$test_db\" WITH (FORCE)' >/dev/null 2>&1;"
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 mono "$runner" tests/bin/Release/net48/Telrino.Tests.dll -noshadow -parallel none 2>&1 | tee "$log"
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" "$log" | tail -n 1)

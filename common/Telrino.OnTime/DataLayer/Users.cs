@@ -1,0 +1,103 @@
+using System;
+using System.Data;
+
+namespace Telrino.OnTime.DataLayer {
+	/// <summary>
+	/// Reads and writes users (table users).
+	/// </summary>
+	public class Users : DataAccess {
+
+		private const string SelectUser = "SELECT user_id, login_id, windows_id, first_name, last_name, email, password, use_windows_auth, is_active, is_admin, settings FROM users ";
+
+		#region Constructor
+
+		/// <summary>
+		/// Uses the database of the shared settings (AppDomain slot "AppSettings").
+		/// </summary>
+		public Users() {
+		}
+
+		public Users( string conString ) : base( conString ) {
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// The user, or null.
+		/// </summary>
+		public User GetByUserId( int userId ) {
+			return GetUser( SelectUser + "WHERE user_id = @id", Param( "id", userId ) );
+		}
+
+		/// <summary>
+		/// The user with this (lower-case) login id, or null.
+		/// </summary>
+		public User GetByLoginId( string loginId ) {
+			return GetUser( SelectUser + "WHERE login_id = @login", Param( "login", loginId ) );
+		}
+
+		/// <summary>
+		/// The user with this Windows login, or null; null also for an empty login.
+		/// </summary>
+		public User GetByWindowsId( string windowsId ) {
+			if( string.IsNullOrEmpty( windowsId ) ) {
+				return null;
+			}
+			return GetUser( SelectUser + "WHERE lower(windows_id) = lower(@windows)", Param( "windows", windowsId ) );
+		}
+
+		/// <summary>
+		/// All users, a fresh table on every call: UserId, FirstName, LastName, LoginId, Email, IsActive.
+		/// </summary>
+		public DataSet GetAllDataSet() {
+			return GetDataSet( "SELECT user_id AS \"UserId\", first_name AS \"FirstName\", last_name AS \"LastName\", login_id AS \"LoginId\", email AS \"Email\", is_active AS \"IsActive\" FROM users ORDER BY last_name, first_name" );
+		}
+
+		/// <summary>
+		/// Stores the user's settings.
+		/// </summary>
+		public void UpdateUserSettings( User user ) {
+			ExecuteNonQuery( "UPDATE users SET settings = @settings WHERE user_id = @id",
+				Param( "settings", user.Settings.Serialize() ), Param( "id", user.UserId ) );
+		}
+
+		/// <summary>
+		/// Stores a new user and sets its UserId.
+		/// </summary>
+		public void AddUser( User user ) {
+			user.UserId = Convert.ToInt32( ExecuteScalar(
+				"INSERT INTO users (login_id, windows_id, first_name, last_name, email, password, use_windows_auth, is_active, is_admin, settings) " +
+				"VALUES (@login, @windows, @first, @last, @email, @password, @windowsAuth, @active, @admin, @settings) RETURNING user_id",
+				Param( "login", user.LoginId.ToLower() ), Param( "windows", user.WindowsId ), Param( "first", user.FirstName ),
+				Param( "last", user.LastName ), Param( "email", user.Email ), Param( "password", user.Password ),
+				Param( "windowsAuth", user.UseWindowsAuth ), Param( "active", user.IsActive ), Param( "admin", user.IsAdmin ),
+				Param( "settings", user.Settings.Serialize() ) ) );
+		}
+
+		private User GetUser( string sql, params Npgsql.NpgsqlParameter[] parameters ) {
+			DataTable table = GetDataSet( sql, parameters ).Tables[0];
+			if( table.Rows.Count == 0 ) {
+				return null;
+			}
+			DataRow row = table.Rows[0];
+			User user = new User();
+			user.ConString = this.ConnectionString;
+			user.UserId = (int)row["user_id"];
+			user.LoginId = row["login_id"] as string ?? "";
+			user.WindowsId = row["windows_id"] as string ?? "";
+			user.FirstName = row["first_name"] as string ?? "";
+			user.LastName = row["last_name"] as string ?? "";
+			user.Email = row["email"] as string ?? "";
+			user.Password = row["password"] as string ?? "";
+			user.UseWindowsAuth = (bool)row["use_windows_auth"];
+			user.IsActive = (bool)row["is_active"];
+			user.IsAdmin = (bool)row["is_admin"];
+			user.Settings = UserSettings.Deserialize( row["settings"] as string );
+			return user;
+		}
+
+		#endregion
+	}
+}
