@@ -61,3 +61,86 @@ CREATE TABLE exception_log (
 	message text NOT NULL,
 	details text NOT NULL
 );
+
+-- 005 tables
+
+-- Defects, features and tasks (DataLayer.Defects, Features, Tasks). Ids of projects, users,
+-- statuses, priorities, severities, workflow steps and categories name rows of their tables;
+-- 0 = none. Durations are in minutes; 1900-01-01 (OnTimeConstants.MinValidDate) = no date;
+-- lastupdatesource is an AuditSources value.
+CREATE TABLE defects (
+	defectid serial PRIMARY KEY,
+	projectid integer NOT NULL DEFAULT 0,
+	name varchar(255) NOT NULL DEFAULT '',
+	description text NOT NULL DEFAULT '',
+	notes text NOT NULL DEFAULT '',
+	replicationprocedures text NOT NULL DEFAULT '',
+	resolution text NOT NULL DEFAULT '',
+	workflowstepid integer NOT NULL DEFAULT 0,
+	statustypeid integer NOT NULL DEFAULT 0,
+	prioritytypeid integer NOT NULL DEFAULT 0,
+	severitytypeid integer NOT NULL DEFAULT 0,
+	percentcomplete smallint NOT NULL DEFAULT 0,
+	assignedtoid integer NOT NULL DEFAULT 0,
+	reportedbyid integer NOT NULL DEFAULT 0,
+	estimatedminutes integer NOT NULL DEFAULT 0,
+	actualminutes integer NOT NULL DEFAULT 0,
+	buildnumber varchar(50) NOT NULL DEFAULT '',
+	buildnumberoffix varchar(50) NOT NULL DEFAULT '',
+	datefound timestamp NOT NULL DEFAULT now(),
+	datefixed timestamp NOT NULL DEFAULT '1900-01-01',
+	lastupdateddatetime timestamp NOT NULL DEFAULT now(),
+	lastupdatesource integer NOT NULL DEFAULT 0
+);
+CREATE TABLE features (
+	featureid serial PRIMARY KEY,
+	projectid integer NOT NULL DEFAULT 0,
+	name varchar(255) NOT NULL DEFAULT '',
+	description text NOT NULL DEFAULT '',
+	notes text NOT NULL DEFAULT '',
+	workflowstepid integer NOT NULL DEFAULT 0,
+	statustypeid integer NOT NULL DEFAULT 0,
+	prioritytypeid integer NOT NULL DEFAULT 0,
+	percentcomplete smallint NOT NULL DEFAULT 0,
+	assignedtoid integer NOT NULL DEFAULT 0,
+	requestedbyid integer NOT NULL DEFAULT 0,
+	estimatedminutes integer NOT NULL DEFAULT 0,
+	actualminutes integer NOT NULL DEFAULT 0,
+	plannedbuildnumber varchar(50) NOT NULL DEFAULT '',
+	startdate timestamp NOT NULL DEFAULT now(),
+	duedate timestamp NOT NULL DEFAULT '1900-01-01',
+	completiondate timestamp NOT NULL DEFAULT '1900-01-01',
+	lastupdateddatetime timestamp NOT NULL DEFAULT now(),
+	lastupdatesource integer NOT NULL DEFAULT 0
+);
+-- relateditemtype is an Items.ItemTypes code (1 defect, 2 feature), relateditemid its id.
+CREATE TABLE tasks (
+	taskid serial PRIMARY KEY,
+	projectid integer NOT NULL DEFAULT 0,
+	assignedtoid integer NOT NULL DEFAULT 0,
+	name varchar(300) NOT NULL DEFAULT '',
+	tasknumber varchar(50) NOT NULL DEFAULT '',
+	notes text NOT NULL DEFAULT '',
+	categorytypeid integer NOT NULL DEFAULT 0,
+	startdate timestamp NOT NULL DEFAULT now(),
+	duedate timestamp NOT NULL DEFAULT '1900-01-01',
+	completiondate timestamp NOT NULL DEFAULT '1900-01-01',
+	iscompleted boolean NOT NULL DEFAULT false,
+	ispublic boolean NOT NULL DEFAULT false,
+	relateditemid integer NOT NULL DEFAULT 0,
+	relateditemtype integer NOT NULL DEFAULT 0,
+	lastupdateddatetime timestamp NOT NULL DEFAULT now(),
+	lastupdatedbyid integer NOT NULL DEFAULT 0
+);
+-- Task categories, each owned by one user (ownerid).
+CREATE TABLE categorytypes (
+	categorytypeid serial PRIMARY KEY,
+	name varchar(100) NOT NULL,
+	ownerid integer NOT NULL,
+	displayorder integer NOT NULL DEFAULT 0
+);
+-- Settings of the whole installation (DataLayer.GlobalSettings).
+CREATE TABLE globalsettings (
+	name varchar(100) PRIMARY KEY,
+	value text NOT NULL DEFAULT ''
+);
