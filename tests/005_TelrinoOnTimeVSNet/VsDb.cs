@@ -1,0 +1,37 @@
+using System;
+using Telrino.Common.Utilities;
+using Telrino.OnTime.DataLayer;
+
+namespace Telrino.Tests.OnTimeVSNet
+{
+	/// <summary>
+	/// Rows in the test database (ONTIME_TEST_CONSTRING) for the tool window's tests.
+	/// </summary>
+	public static class VsDb
+	{
+		private static int _counter;
+
+		public static string Unique(string prefix)
+		{
+			return prefix + DateTime.Now.Ticks + "_" + (++_counter);
+		}
+
+		/// <summary>An active non-administrator with password "pw".</summary>
+		public static User AddUser()
+		{
+			User user = new User();
+			user.LoginId = Unique("vs");
+			user.FirstName = "Vera";
+			user.LastName = "Sand";
+			user.Password = Security.ComputeHash("pw");
+			new Users(PaneHost.TestConString).AddUser(user);
+			return new Users(PaneHost.TestConString).GetByUserId(user.UserId);
+		}
+
+		public static int AddProject(string name, int parentId)
+		{
+			return Convert.ToInt32(new DataAccess(PaneHost.TestConString).ExecuteScalar(
+				"INSERT INTO projects (name, parentid) VALUES (@n, @p) RETURNING projectid", DataAccess.Param("n", name), DataAccess.Param("p", parentId)));
+		}
+	}
+}
