@@ -143,7 +143,7 @@ namespace Telrino.OnTime.EmailServiceController
 			// Localize the form
 			_rm = new ResourceManager("Telrino.OnTime.EmailServiceController.EmailServiceControllerStrings", Assembly.GetExecutingAssembly());
 
-			MinProductVersions minVersions = database.GetMinProductVersions();
+			MinProductVersions minVersions = new OnTimeDatabase(_settings.ConString).GetMinProductVersions();
 			// The database can demand a newer email-service build than this one. In that case the
 			// tool refuses to run.
 			if(minVersions.MinEmailServiceVersion > OnTimeConstants.CurrentEmailServiceVersion)

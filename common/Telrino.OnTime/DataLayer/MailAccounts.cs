@@ -1,0 +1,71 @@
+using System;
+using System.Data;
+using Npgsql;
+
+namespace Telrino.OnTime.DataLayer {
+	/// <summary>
+	/// Reads and writes the POP3 accounts that the e-mail service checks (table mail_accounts).
+	/// </summary>
+	public class MailAccounts : DataAccess {
+
+		private const string SelectAccounts = "SELECT account_id AS \"AccountId\", server AS \"Server\", port AS \"Port\", user_name AS \"UserName\", password AS \"Password\", timer_interval AS \"TimerInterval\", last_checked AS \"LastCheckedDateTime\", is_active AS \"IsActive\" FROM mail_accounts ";
+
+		#region Constructor
+
+		/// <summary>
+		/// Uses the database of the shared settings (AppDomain slot "AppSettings").
+		/// </summary>
+		public MailAccounts() {
+		}
+
+		public MailAccounts( string conString ) : base( conString ) {
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// All accounts, a fresh table on every call: AccountId, Server, Port, UserName, Password,
+		/// TimerInterval (minutes), LastCheckedDateTime and IsActive, none of them null.
+		/// </summary>
+		public DataSet GetAllDataSet() {
+			return GetDataSet( SelectAccounts + "ORDER BY server, user_name, account_id" );
+		}
+
+		/// <summary>
+		/// The account, or null.
+		/// </summary>
+		public MailAccount GetByAccountId( int accountId ) {
+			DataTable table = GetDataSet( SelectAccounts + "WHERE account_id = @id", Param( "id", accountId ) ).Tables[0];
+			return table.Rows.Count == 0 ? null : new MailAccount( table.Rows[0] );
+		}
+
+		/// <summary>
+		/// Adds an account with AccountId 0 (and sets its new id), else updates the account; the
+		/// time of the last check is kept.
+		/// </summary>
+		public void Save( MailAccount account ) {
+			NpgsqlParameter[] parameters = { Param( "server", account.Server ), Param( "port", account.Port ), Param( "user", account.UserName ), Param( "password", account.Password ), Param( "interval", account.TimerInterval ), Param( "active", account.IsActive ), Param( "id", account.AccountId ) };
+			if( account.AccountId == 0 ) {
+				account.AccountId = (int)ExecuteScalar( "INSERT INTO mail_accounts (server, port, user_name, password, timer_interval, is_active) VALUES (@server, @port, @user, @password, @interval, @active) RETURNING account_id", parameters );
+			}
+			else {
+				ExecuteNonQuery( "UPDATE mail_accounts SET server = @server, port = @port, user_name = @user, password = @password, timer_interval = @interval, is_active = @active WHERE account_id = @id", parameters );
+			}
+		}
+
+		public void Delete( int accountId ) {
+			ExecuteNonQuery( "DELETE FROM mail_accounts WHERE account_id = @id", Param( "id", accountId ) );
+		}
+
+		/// <summary>
+		/// Records when the account was last checked.
+		/// </summary>
+		public void UpdateLastChecked( int accountId, DateTime checkedAt ) {
+			ExecuteNonQuery( "UPDATE mail_accounts SET last_checked = @checked WHERE account_id = @id", Param( "checked", checkedAt ), Param( "id", accountId ) );
+		}
+
+		#endregion
+	}
+}
