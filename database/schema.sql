@@ -61,3 +61,18 @@ CREATE TABLE exception_log (
 	message text NOT NULL,
 	details text NOT NULL
 );
+
+-- 004 tables
+
+-- POP3 accounts that the e-mail service checks every timer_interval minutes; last_checked is
+-- OnTimeConstants.MinValidDate until the first check.
+CREATE TABLE mail_accounts (
+	account_id serial PRIMARY KEY,
+	server varchar(255) NOT NULL,
+	port integer NOT NULL DEFAULT 110,
+	user_name varchar(255) NOT NULL,
+	password varchar(255) NOT NULL DEFAULT '',
+	timer_interval integer NOT NULL DEFAULT 5,
+	last_checked timestamp NOT NULL DEFAULT '1900-01-01',
+	is_active boolean NOT NULL DEFAULT true
+);
