@@ -1,0 +1,2 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Telrino.CustomerPortalAdmin.Default" %>
+<div id="defaultDiv" runat="server"></div>
