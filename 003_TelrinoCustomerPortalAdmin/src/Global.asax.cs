@@ -45,7 +45,7 @@ namespace Telrino.CustomerPortalAdmin
 			#endregion
 
 			#region Initialize the App settings
-            Telrino.OnTime.Settings.AppSettings settings = Telrino.OnTime.Settings.AppSettings.Deserialize(System.AppDomain.CurrentDomain.BaseDirectory + "\\OnTime.config");
+            Telrino.OnTime.Settings.AppSettings settings = Telrino.OnTime.Settings.AppSettings.Deserialize(System.AppDomain.CurrentDomain.BaseDirectory + "\\ontime.config");
 			System.AppDomain.CurrentDomain.SetData("AppSettings", settings);
 			#endregion
 

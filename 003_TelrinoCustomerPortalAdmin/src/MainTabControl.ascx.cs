@@ -269,7 +269,7 @@ namespace Telrino.CustomerPortalAdmin {
                 // The localized "logout" string is expected to contain a {0} placeholder, which
                 // receives the user's first and last name.
                 mi.Text = string.Format(rm.GetString("logout"),(currentUser.FirstName + ' ' + currentUser.LastName) );
-                mi.NavigateUrl = Telrino.Common.Utilities.Utils.GetAppPath() + "/Login.aspx?action=logout";
+                mi.NavigateUrl = Telrino.Common.Utilities.Utils.GetAppPath() + "/Login.aspx?action=Logout";
                 mi.AutoPostBackOnSelect = false;
 
                 tabSubMenu.Items.Add( mi );
