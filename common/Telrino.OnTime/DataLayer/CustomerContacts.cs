@@ -78,14 +78,14 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Reads and writes the customercontacts table.
 	/// </summary>
-	public class CustomerContacts
+	public class CustomerContacts : DataAccess
 	{
 		private const string SelectSql = "SELECT customercontactid AS \"CustomerContactId\", customerid AS \"CustomerId\", firstname AS \"FirstName\", lastname AS \"LastName\", " +
 			"email AS \"Email\", phone AS \"Phone\", password AS \"Password\", status AS \"Status\" FROM customercontacts";
 
 		public CustomerContact GetByCustomerContactId(int customerContactId)
 		{
-			return ToContact(Db.GetDataSet(SelectSql + " WHERE customercontactid = @id", new NpgsqlParameter("id", customerContactId)));
+			return ToContact(GetDataSet(SelectSql + " WHERE customercontactid = @id", Param("id", customerContactId)));
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public CustomerContact GetByEmail(string email)
 		{
-			return ToContact(Db.GetDataSet(SelectSql + " WHERE lower(email) = lower(@email) ORDER BY customercontactid", new NpgsqlParameter("email", email ?? "")));
+			return ToContact(GetDataSet(SelectSql + " WHERE lower(email) = lower(@email) ORDER BY customercontactid", Param("email", email ?? "")));
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet("SELECT cc.customercontactid AS \"CustomerContactId\", cc.customerid AS \"CustomerId\", coalesce(c.companyname, '') AS \"CompanyName\", " +
+			return GetDataSet("SELECT cc.customercontactid AS \"CustomerContactId\", cc.customerid AS \"CustomerId\", coalesce(c.companyname, '') AS \"CompanyName\", " +
 				"coalesce(c.companyurl, '') AS \"CompanyURL\", cc.firstname AS \"FirstName\", cc.lastname AS \"LastName\", cc.email AS \"Email\", cc.phone AS \"Phone\", " +
 				"cc.status AS \"Status\" FROM customercontacts cc LEFT JOIN customers c ON c.customerid = cc.customerid ORDER BY 3, 6, 5");
 		}
@@ -112,7 +112,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public void AddCustomerContact(CustomerContact contact)
 		{
-			contact.SetCustomerContactId(Convert.ToInt32(Db.ExecuteScalar("INSERT INTO customercontacts (customerid, firstname, lastname, email, phone, password, status) " +
+			contact.SetCustomerContactId(Convert.ToInt32(ExecuteScalar("INSERT INTO customercontacts (customerid, firstname, lastname, email, phone, password, status) " +
 				"VALUES (@customerid, @firstname, @lastname, @email, @phone, @password, @status) RETURNING customercontactid", GetParameters(contact))));
 		}
 
@@ -120,21 +120,21 @@ namespace Telrino.OnTime.DataLayer
 		{
 			NpgsqlParameter[] parameters = GetParameters(contact);
 			Array.Resize(ref parameters, parameters.Length + 1);
-			parameters[parameters.Length - 1] = new NpgsqlParameter("id", contact.CustomerContactId);
-			Db.ExecuteNonQuery("UPDATE customercontacts SET customerid = @customerid, firstname = @firstname, lastname = @lastname, email = @email, " +
+			parameters[parameters.Length - 1] = Param("id", contact.CustomerContactId);
+			ExecuteNonQuery("UPDATE customercontacts SET customerid = @customerid, firstname = @firstname, lastname = @lastname, email = @email, " +
 				"phone = @phone, password = @password, status = @status WHERE customercontactid = @id", parameters);
 		}
 
 		private static NpgsqlParameter[] GetParameters(CustomerContact contact)
 		{
 			return new NpgsqlParameter[] {
-				new NpgsqlParameter("customerid", contact.CustomerId),
-				new NpgsqlParameter("firstname", contact.FirstName ?? ""),
-				new NpgsqlParameter("lastname", contact.LastName ?? ""),
-				new NpgsqlParameter("email", contact.Email ?? ""),
-				new NpgsqlParameter("phone", contact.Phone ?? ""),
-				new NpgsqlParameter("password", contact.Password ?? ""),
-				new NpgsqlParameter("status", (int)contact.Status) };
+				Param("customerid", contact.CustomerId),
+				Param("firstname", contact.FirstName ?? ""),
+				Param("lastname", contact.LastName ?? ""),
+				Param("email", contact.Email ?? ""),
+				Param("phone", contact.Phone ?? ""),
+				Param("password", contact.Password ?? ""),
+				Param("status", (int)contact.Status) };
 		}
 
 		private static CustomerContact ToContact(DataSet ds)

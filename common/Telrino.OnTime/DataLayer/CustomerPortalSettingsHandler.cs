@@ -10,7 +10,7 @@ namespace Telrino.OnTime.DataLayer
 	/// Loads and saves CustomerPortalSettings: each plain property is a name/value row of
 	/// customerportalsettings, each field list a set of customerportalfields rows.
 	/// </summary>
-	public class CustomerPortalSettingsHandler
+	public class CustomerPortalSettingsHandler : DataAccess
 	{
 		public CustomerPortalSettingsHandler()
 		{
@@ -23,7 +23,7 @@ namespace Telrino.OnTime.DataLayer
 		{
 			CustomerPortalSettings settings = new CustomerPortalSettings();
 
-			DataSet ds = Db.GetDataSet("SELECT name, value FROM customerportalsettings");
+			DataSet ds = GetDataSet("SELECT name, value FROM customerportalsettings");
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
 				PropertyInfo property = typeof(CustomerPortalSettings).GetProperty((string)dr["name"]);
@@ -32,7 +32,7 @@ namespace Telrino.OnTime.DataLayer
 				property.SetValue(settings, Convert.ChangeType((string)dr["value"], property.PropertyType), null);
 			}
 
-			ds = Db.GetDataSet("SELECT listname, fieldid, selected, displayorder, defaultvalue FROM customerportalfields ORDER BY listname, position");
+			ds = GetDataSet("SELECT listname, fieldid, selected, displayorder, defaultvalue FROM customerportalfields ORDER BY listname, position");
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
 				IList list = settings.AccessibleFields.GetList((string)dr["listname"]);
@@ -58,19 +58,19 @@ namespace Telrino.OnTime.DataLayer
 				if (!property.CanWrite || property.PropertyType == typeof(AccessibleFields))
 					continue;
 				object value = property.GetValue(settings, null);
-				Db.ExecuteNonQuery("INSERT INTO customerportalsettings (name, value) VALUES (@name, @value) ON CONFLICT (name) DO UPDATE SET value = EXCLUDED.value",
-					new NpgsqlParameter("name", property.Name), new NpgsqlParameter("value", value == null ? "" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
+				ExecuteNonQuery("INSERT INTO customerportalsettings (name, value) VALUES (@name, @value) ON CONFLICT (name) DO UPDATE SET value = EXCLUDED.value",
+					Param("name", property.Name), Param("value", value == null ? "" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
 			}
 
-			Db.ExecuteNonQuery("DELETE FROM customerportalfields");
+			ExecuteNonQuery("DELETE FROM customerportalfields");
 			foreach (string listName in AccessibleFields.ListNames)
 			{
 				int position = 0;
 				foreach (FieldTemplate field in settings.AccessibleFields.GetList(listName))
 				{
-					Db.ExecuteNonQuery("INSERT INTO customerportalfields (listname, position, fieldid, selected, displayorder, defaultvalue) VALUES (@list, @position, @fieldid, @selected, @order, @default)",
-						new NpgsqlParameter("list", listName), new NpgsqlParameter("position", position++), new NpgsqlParameter("fieldid", field.FieldId),
-						new NpgsqlParameter("selected", field.Selected), new NpgsqlParameter("order", field.DisplayOrder), new NpgsqlParameter("default", field.DefaultValue));
+					ExecuteNonQuery("INSERT INTO customerportalfields (listname, position, fieldid, selected, displayorder, defaultvalue) VALUES (@list, @position, @fieldid, @selected, @order, @default)",
+						Param("list", listName), Param("position", position++), Param("fieldid", field.FieldId),
+						Param("selected", field.Selected), Param("order", field.DisplayOrder), Param("default", field.DefaultValue));
 				}
 			}
 		}

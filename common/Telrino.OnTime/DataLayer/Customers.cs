@@ -35,7 +35,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Reads and writes the customers table.
 	/// </summary>
-	public class Customers
+	public class Customers : DataAccess
 	{
 		private const string SelectSql = "SELECT customerid AS \"CustomerId\", companyname AS \"CompanyName\", companyurl AS \"CompanyURL\" FROM customers";
 
@@ -44,7 +44,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public Customer GetByCustomerId(int customerId)
 		{
-			return ToCustomer(Db.GetDataSet(SelectSql + " WHERE customerid = @id", new NpgsqlParameter("id", customerId)));
+			return ToCustomer(GetDataSet(SelectSql + " WHERE customerid = @id", Param("id", customerId)));
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public Customer GetByCompanyName(string companyName)
 		{
-			return ToCustomer(Db.GetDataSet(SelectSql + " WHERE companyname = @name ORDER BY customerid", new NpgsqlParameter("name", companyName ?? "")));
+			return ToCustomer(GetDataSet(SelectSql + " WHERE companyname = @name ORDER BY customerid", Param("name", companyName ?? "")));
 		}
 
 		/// <summary>
@@ -60,8 +60,8 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public void AddCustomer(Customer customer)
 		{
-			customer.CustomerId = Convert.ToInt32(Db.ExecuteScalar("INSERT INTO customers (companyname, companyurl) VALUES (@name, @url) RETURNING customerid",
-				new NpgsqlParameter("name", customer.CompanyName ?? ""), new NpgsqlParameter("url", customer.CompanyURL ?? "")));
+			customer.CustomerId = Convert.ToInt32(ExecuteScalar("INSERT INTO customers (companyname, companyurl) VALUES (@name, @url) RETURNING customerid",
+				Param("name", customer.CompanyName ?? ""), Param("url", customer.CompanyURL ?? "")));
 		}
 
 		private static Customer ToCustomer(DataSet ds)

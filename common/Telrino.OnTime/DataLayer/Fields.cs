@@ -7,7 +7,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// The fields of defects, features and tasks (table fields).
 	/// </summary>
-	public class Fields
+	public class Fields : DataAccess
 	{
 		/// <summary>
 		/// FieldId, FieldLabel, TableFieldName, IsEditable, DisplayOrder and RecordType of the fields
@@ -15,9 +15,9 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public DataSet GetByRecordType(FieldRecordTypes recordType)
 		{
-			return Db.GetDataSet("SELECT fieldid AS \"FieldId\", fieldlabel AS \"FieldLabel\", tablefieldname AS \"TableFieldName\", iseditable AS \"IsEditable\", " +
+			return GetDataSet("SELECT fieldid AS \"FieldId\", fieldlabel AS \"FieldLabel\", tablefieldname AS \"TableFieldName\", iseditable AS \"IsEditable\", " +
 				"displayorder AS \"DisplayOrder\", recordtype AS \"RecordType\" FROM fields WHERE recordtype = @type ORDER BY displayorder, fieldid",
-				new NpgsqlParameter("type", (int)recordType));
+				Param("type", (int)recordType));
 		}
 	}
 }

@@ -75,7 +75,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Reads the filters table (FilterId, Name, FilterType, Private, UserId, FilterString).
 	/// </summary>
-	public class Filters
+	public class Filters : DataAccess
 	{
 		private const string SelectSql = "SELECT filterid AS \"FilterId\", name AS \"Name\", filtertype AS \"FilterType\", private AS \"Private\", userid AS \"UserId\", " +
 			"filterstring AS \"FilterString\" FROM filters";
@@ -85,7 +85,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public DataSet GetByFilterType(FilterTypes filterType)
 		{
-			return Db.GetDataSet(SelectSql + " WHERE filtertype = @type ORDER BY name", new NpgsqlParameter("type", (int)filterType));
+			return GetDataSet(SelectSql + " WHERE filtertype = @type ORDER BY name", Param("type", (int)filterType));
 		}
 
 		/// <summary>
@@ -93,12 +93,12 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public DataSet GetByUserId(int userId)
 		{
-			return Db.GetDataSet(SelectSql + " WHERE NOT private OR userid = @user ORDER BY name", new NpgsqlParameter("user", userId));
+			return GetDataSet(SelectSql + " WHERE NOT private OR userid = @user ORDER BY name", Param("user", userId));
 		}
 
 		public Filter GetByFilterId(int filterId)
 		{
-			DataSet ds = Db.GetDataSet(SelectSql + " WHERE filterid = @id", new NpgsqlParameter("id", filterId));
+			DataSet ds = GetDataSet(SelectSql + " WHERE filterid = @id", Param("id", filterId));
 			if (ds.Tables[0].Rows.Count == 0)
 				return null;
 			DataRow dr = ds.Tables[0].Rows[0];

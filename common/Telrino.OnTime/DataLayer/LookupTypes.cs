@@ -6,44 +6,44 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// The status list (StatusTypeId, Name, DisplayOrder).
 	/// </summary>
-	public class StatusTypes
+	public class StatusTypes : DataAccess
 	{
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet("SELECT statustypeid AS \"StatusTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM statustypes ORDER BY displayorder, name");
+			return GetDataSet("SELECT statustypeid AS \"StatusTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM statustypes ORDER BY displayorder, name");
 		}
 	}
 
 	/// <summary>
 	/// The priority list (PriorityTypeId, Name, DisplayOrder).
 	/// </summary>
-	public class PriorityTypes
+	public class PriorityTypes : DataAccess
 	{
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet("SELECT prioritytypeid AS \"PriorityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM prioritytypes ORDER BY displayorder, name");
+			return GetDataSet("SELECT prioritytypeid AS \"PriorityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM prioritytypes ORDER BY displayorder, name");
 		}
 	}
 
 	/// <summary>
 	/// The severity list (SeverityTypeId, Name, DisplayOrder).
 	/// </summary>
-	public class SeverityTypes
+	public class SeverityTypes : DataAccess
 	{
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet("SELECT severitytypeid AS \"SeverityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM severitytypes ORDER BY displayorder, name");
+			return GetDataSet("SELECT severitytypeid AS \"SeverityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM severitytypes ORDER BY displayorder, name");
 		}
 	}
 
 	/// <summary>
 	/// The units durations are given in (TimeUnitTypeId, Name, Minutes, DisplayOrder).
 	/// </summary>
-	public class TimeUnitTypes
+	public class TimeUnitTypes : DataAccess
 	{
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet("SELECT timeunittypeid AS \"TimeUnitTypeId\", name AS \"Name\", minutes AS \"Minutes\", displayorder AS \"DisplayOrder\" FROM timeunittypes ORDER BY displayorder, name");
+			return GetDataSet("SELECT timeunittypeid AS \"TimeUnitTypeId\", name AS \"Name\", minutes AS \"Minutes\", displayorder AS \"DisplayOrder\" FROM timeunittypes ORDER BY displayorder, name");
 		}
 	}
 }

@@ -54,7 +54,7 @@ namespace Telrino.OnTime.DataLayer
 	/// Sends e-mail over SMTP to the server named by the SmtpServer and SmtpPort rows of
 	/// customerportalsettings (default localhost:25).
 	/// </summary>
-	public class Mail
+	public class Mail : DataAccess
 	{
 		private string _smtpServer = "localhost";
 		private int _smtpPort = 25;
@@ -75,7 +75,7 @@ namespace Telrino.OnTime.DataLayer
 		public static Mail CreateInstance()
 		{
 			Mail mail = new Mail();
-			DataSet ds = Db.GetDataSet("SELECT name, value FROM customerportalsettings WHERE name IN ('SmtpServer', 'SmtpPort')");
+			DataSet ds = mail.GetDataSet("SELECT name, value FROM customerportalsettings WHERE name IN ('SmtpServer', 'SmtpPort')");
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
 				string value = dr["value"].ToString().Trim();

@@ -66,14 +66,14 @@ namespace Telrino.OnTime.DataLayer
 	/// StartDate, DueDate, Description and Path, the ids from the top project down to the project's
 	/// own, between pipes (e.g. "|1|4|9|").
 	/// </summary>
-	public class Projects
+	public class Projects : DataAccess
 	{
 		private const string SelectSql = "SELECT projectid AS \"ProjectId\", name AS \"Name\", parentid AS \"ParentId\", isactive AS \"IsActive\", startdate AS \"StartDate\", " +
 			"duedate AS \"DueDate\", description AS \"Description\" FROM projects";
 
 		public DataSet GetAllDataSet()
 		{
-			DataSet ds = Db.GetDataSet(SelectSql + " ORDER BY name, projectid");
+			DataSet ds = GetDataSet(SelectSql + " ORDER BY name, projectid");
 			AddPaths(ds.Tables[0]);
 			return ds;
 		}
@@ -107,7 +107,7 @@ namespace Telrino.OnTime.DataLayer
 
 		public Project GetByProjectId(int projectId)
 		{
-			DataSet ds = Db.GetDataSet(SelectSql + " WHERE projectid = @id", new NpgsqlParameter("id", projectId));
+			DataSet ds = GetDataSet(SelectSql + " WHERE projectid = @id", Param("id", projectId));
 			if (ds.Tables[0].Rows.Count == 0)
 				return null;
 			DataRow dr = ds.Tables[0].Rows[0];
@@ -127,7 +127,7 @@ namespace Telrino.OnTime.DataLayer
 		/// </summary>
 		public void AddProject(Project project)
 		{
-			project.ProjectId = Convert.ToInt32(Db.ExecuteScalar("INSERT INTO projects (name, parentid, isactive, startdate, duedate, description) " +
+			project.ProjectId = Convert.ToInt32(ExecuteScalar("INSERT INTO projects (name, parentid, isactive, startdate, duedate, description) " +
 				"VALUES (@name, @parentid, @isactive, @startdate, @duedate, @description) RETURNING projectid", GetParameters(project)));
 		}
 
@@ -135,25 +135,25 @@ namespace Telrino.OnTime.DataLayer
 		{
 			NpgsqlParameter[] parameters = GetParameters(project);
 			Array.Resize(ref parameters, parameters.Length + 1);
-			parameters[parameters.Length - 1] = new NpgsqlParameter("id", project.ProjectId);
-			Db.ExecuteNonQuery("UPDATE projects SET name = @name, parentid = @parentid, isactive = @isactive, startdate = @startdate, duedate = @duedate, " +
+			parameters[parameters.Length - 1] = Param("id", project.ProjectId);
+			ExecuteNonQuery("UPDATE projects SET name = @name, parentid = @parentid, isactive = @isactive, startdate = @startdate, duedate = @duedate, " +
 				"description = @description WHERE projectid = @id", parameters);
 		}
 
 		public void Delete(int projectId)
 		{
-			Db.ExecuteNonQuery("DELETE FROM projects WHERE projectid = @id", new NpgsqlParameter("id", projectId));
+			ExecuteNonQuery("DELETE FROM projects WHERE projectid = @id", Param("id", projectId));
 		}
 
 		private static NpgsqlParameter[] GetParameters(Project project)
 		{
 			return new NpgsqlParameter[] {
-				new NpgsqlParameter("name", project.Name ?? ""),
-				new NpgsqlParameter("parentid", project.ParentId),
-				new NpgsqlParameter("isactive", project.IsActive),
-				new NpgsqlParameter("startdate", project.StartDate),
-				new NpgsqlParameter("duedate", project.DueDate),
-				new NpgsqlParameter("description", project.Description ?? "") };
+				Param("name", project.Name ?? ""),
+				Param("parentid", project.ParentId),
+				Param("isactive", project.IsActive),
+				Param("startdate", project.StartDate),
+				Param("duedate", project.DueDate),
+				Param("description", project.Description ?? "") };
 		}
 
 		private static void AddPaths(DataTable table)

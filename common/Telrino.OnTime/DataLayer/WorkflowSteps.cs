@@ -29,23 +29,23 @@ namespace Telrino.OnTime.DataLayer
 	/// Reads the workflowsteps table; the sets hold WorkflowStepId, Name, WorkflowStepType and
 	/// DisplayOrder, in display order.
 	/// </summary>
-	public class WorkflowSteps
+	public class WorkflowSteps : DataAccess
 	{
 		private const string SelectSql = "SELECT workflowstepid AS \"WorkflowStepId\", name AS \"Name\", workflowsteptype AS \"WorkflowStepType\", displayorder AS \"DisplayOrder\" FROM workflowsteps";
 
 		public DataSet GetAllDataSet()
 		{
-			return Db.GetDataSet(SelectSql + " ORDER BY workflowsteptype, displayorder, workflowstepid");
+			return GetDataSet(SelectSql + " ORDER BY workflowsteptype, displayorder, workflowstepid");
 		}
 
 		public DataSet GetByWorkflowStepType(WorkflowStepTypes workflowStepType)
 		{
-			return Db.GetDataSet(SelectSql + " WHERE workflowsteptype = @type ORDER BY displayorder, workflowstepid", new NpgsqlParameter("type", (int)workflowStepType));
+			return GetDataSet(SelectSql + " WHERE workflowsteptype = @type ORDER BY displayorder, workflowstepid", Param("type", (int)workflowStepType));
 		}
 
 		public WorkflowStep GetByWorkflowStepId(int workflowStepId)
 		{
-			DataSet ds = Db.GetDataSet("SELECT * FROM workflowsteps WHERE workflowstepid = @id", new NpgsqlParameter("id", workflowStepId));
+			DataSet ds = GetDataSet("SELECT * FROM workflowsteps WHERE workflowstepid = @id", Param("id", workflowStepId));
 			if (ds.Tables[0].Rows.Count == 0)
 				return null;
 			DataRow dr = ds.Tables[0].Rows[0];
