@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Serves the customer-portal admin site (part 003) on a loopback port through nginx + fastcgi-mono-server4.
-# Usage: serve-003.sh start [PORT] [WEBROOT]   (defaults: 8003, 003_TelrinoCustomerPortalAdmin/web; builds the site first)
+# Usage: [ONTIME_CONSTRING=...] serve-003.sh start [PORT] [WEBROOT]   (defaults: 8003, 003_TelrinoCustomerPortalAdmin/web; builds the site first)
 #        serve-003.sh stop [PORT]
 set -e
 cd "$(dirname "$0")/.."
@@ -18,6 +18,10 @@ if [ "$action" = stop ]; then stop; exit 0; fi
 stop
 if [ -z "${NO_BUILD:-}" ]; then
 	dotnet build 003_TelrinoCustomerPortalAdmin/Telrino.CustomerPortalAdmin.csproj -c Release -nologo -v q -clp:ErrorsOnly
+fi
+# A site without settings gets an ontime.config naming the database in ONTIME_CONSTRING (e.g. from scripts/db.sh).
+if [ ! -f "$root/ontime.config" ] && [ -n "${ONTIME_CONSTRING:-}" ]; then
+	printf '<?xml version="1.0"?>\n<AppSettings>\n  <ConString>%s</ConString>\n  <ShowLoginInfo>true</ShowLoginInfo>\n  <EnableDataCache>false</EnableDataCache>\n</AppSettings>\n' "$ONTIME_CONSTRING" > "$root/ontime.config"
 fi
 mkdir -p "$run"
 rm -f "$run/fcgi.sock"
