@@ -28,6 +28,19 @@ if ! ONTIME_TEST_CONSTRING=$(bash scripts/db.sh "$test_db"); then
 fi
 export ONTIME_TEST_CONSTRING
 cleanup="$cleanup runuser -u postgres -- psql -q -d postgres -c 'DROP DATABASE IF EXISTS \"$test_db\" WITH (FORCE)' >/dev/null 2>&1;"
+# Part 003: test copies of the site served through nginx + fastcgi-mono-server4 on loopback ports, one with an
+# ontime.config for the test database and the test-only host page, one without a database; the tests find them
+# in TELRINO_SITE_URL and TELRINO_SITE_NODB_URL.
+site_dir=$(mktemp -d /tmp/telrino-003-test.XXXXXX)
+site_port=$((20000 + $$ % 20000))
+cp -r 003_TelrinoCustomerPortalAdmin/web "$site_dir/site" && cp -r 003_TelrinoCustomerPortalAdmin/web "$site_dir/nodb"
+cp tests/003_TelrinoCustomerPortalAdmin/host/TestHost.aspx "$site_dir/site/"
+rm -f "$site_dir"/*/ontime.config
+printf '<?xml version="1.0"?>\n<AppSettings>\n  <ShowLoginInfo>false</ShowLoginInfo>\n</AppSettings>\n' > "$site_dir/nodb/ontime.config"
+ONTIME_CONSTRING="$ONTIME_TEST_CONSTRING" NO_BUILD=1 bash scripts/serve-003.sh start "$site_port" "$site_dir/site" >/dev/null
+NO_BUILD=1 bash scripts/serve-003.sh start "$((site_port + 1))" "$site_dir/nodb" >/dev/null
+cleanup="$cleanup bash scripts/serve-003.sh stop $site_port; bash scripts/serve-003.sh stop $((site_port + 1)); rm -rf $site_dir;"
+export TELRINO_SITE_URL="http://127.0.0.1:$site_port" TELRINO_SITE_NODB_URL="http://127.0.0.1:$((site_port + 1))"
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 mono "$runner" tests/bin/Release/net48/Telrino.Tests.dll -noshadow -parallel none 2>&1 | tee "$log"
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" "$log" | tail -n 1)

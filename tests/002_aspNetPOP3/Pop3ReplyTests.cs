@@ -22,7 +22,7 @@ namespace Telrino.Tests.Pop3
 		[Fact]
 		public void NewPop3IsRefusedWithoutLicence()
 		{
-			Exception ex = Record.Exception(() => new POP3("localhost", "user", "password"));
+			Exception ex = Xunit.Record.Exception(() => new POP3("localhost", "user", "password"));
 			Assert.NotNull(ex);
 			// The component's own refusal is a plain Exception thrown by its licence check.
 			Assert.Equal(typeof(Exception), ex.GetType());

@@ -33,7 +33,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			var body = new StringBuilder();
 			foreach (var f in form)
 				body.Append(body.Length == 0 ? "" : "&").Append(HttpUtility.UrlEncode(f.Key)).Append('=').Append(HttpUtility.UrlEncode(f.Value ?? ""));
-			return Send(path ?? new Uri(Url).PathAndQuery, body.ToString());
+			return Send(path ?? Url, body.ToString());
 		}
 
 		/// <summary>Raises a control's postback event as __doPostBack does.</summary>
@@ -57,6 +57,14 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			Match m = Regex.Match(Html, "name=\"([^\"]*" + Regex.Escape(suffix) + ")\"");
 			if (!m.Success) throw new Exception("no field " + suffix + " in " + Url);
 			return m.Groups[1].Value;
+		}
+
+		/// <summary>The value a browser posts for the checked box whose name ends with the suffix.</summary>
+		public string BoxValue(string suffix)
+		{
+			Match m = Regex.Match(Html, "<input[^>]*name=\"[^\"]*" + Regex.Escape(suffix) + "\"[^>]*>");
+			string value = Attr(m.Value, "value");
+			return value == "" ? "on" : value;
 		}
 
 		private static string Attr(string tag, string name)
