@@ -151,13 +151,37 @@ namespace TD.SandBar
     }
 
     /// <summary>
-    /// Gives every visible item its ButtonBounds and places the combo boxes. The toolbar grows
-    /// by whole rows when its items do not fit in one.
+    /// Gives every visible item its ButtonBounds and places the combo boxes. In a
+    /// ToolBarContainer the toolbar grows by whole rows when its items do not fit in one;
+    /// elsewhere it keeps one row and narrows the text buttons (their text then ends in "...").
     /// </summary>
     public void LayoutItems()
     {
       _layoutPending = false;
-      int maxWidth = Parent is ToolBarContainer ? Math.Max(Parent.ClientSize.Width - Left, 50) : Math.Max(Width, 50);
+      bool wrap = Parent is ToolBarContainer;
+      int maxWidth = wrap ? Math.Max(Parent.ClientSize.Width - Left, 50) : Math.Max(Width, 50);
+      float scale = 1;
+      if(!wrap)
+      {
+        int total = 2;
+        int textWidth = 0;
+        foreach(ToolbarItemBase item in _items)
+        {
+          if(item.Visible)
+          {
+            int w = MeasureItem(item);
+            total += w + 1 + (item.BeginGroup ? GroupGap : 0);
+            if(!(item is ComboBoxItem) && (item is LabelItem || GetImage(item) == null))
+            {
+              textWidth += w;
+            }
+          }
+        }
+        if(total > maxWidth && textWidth > 0)
+        {
+          scale = Math.Max(0, textWidth - (total - maxWidth)) / (float)textWidth;
+        }
+      }
       int x = 2;
       int y = 1;
       foreach(ToolbarItemBase item in _items)
@@ -174,11 +198,15 @@ namespace TD.SandBar
         }
 
         int width = MeasureItem(item);
+        if(scale < 1 && cbi == null && (item is LabelItem || GetImage(item) == null))
+        {
+          width = (int)(width * scale);
+        }
         if(item.BeginGroup && x > 2)
         {
           x += GroupGap;
         }
-        if(x + width > maxWidth && x > 2)
+        if(wrap && x + width > maxWidth && x > 2)
         {
           x = 2;
           y += RowHeight;
@@ -194,7 +222,7 @@ namespace TD.SandBar
       }
 
       int height = y + RowHeight + 1;
-      if(Parent is ToolBarContainer)
+      if(wrap)
       {
         Size = new Size(maxWidth, height);
         Parent.Height = Bottom;
@@ -259,9 +287,11 @@ namespace TD.SandBar
         }
         else
         {
-          Rectangle tr = new Rectangle(r.Left, r.Top, contentRight - r.Left, r.Height);
-          TextRenderer.DrawText(g, GetCaption(item), Font, tr, item.Enabled ? ForeColor : SystemColors.GrayText,
-            TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+          Rectangle tr = new Rectangle(r.Left + 2, r.Top, contentRight - r.Left - 4, r.Height);
+          string caption = GetCaption(item);
+          TextFormatFlags align = TextRenderer.MeasureText(caption, Font).Width > tr.Width ? TextFormatFlags.Left : TextFormatFlags.HorizontalCenter;
+          TextRenderer.DrawText(g, caption, Font, tr, item.Enabled ? ForeColor : SystemColors.GrayText,
+            align | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
         }
 
         if(item is DropDownMenuItem)

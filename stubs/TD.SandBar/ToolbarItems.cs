@@ -193,6 +193,7 @@ namespace TD.SandBar
   {
     private ToolbarItemCollection _items;
     private ImageList _menuImageList = null;
+    private ContextMenuStrip _menu = null;
 
     public DropDownMenuItem()
     {
@@ -214,10 +215,14 @@ namespace TD.SandBar
         return;
       }
 
-      ContextMenuStrip menu = new ContextMenuStrip();
-      AddMenuItems(menu.Items, _items);
+      if(_menu != null)
+      {
+        _menu.Dispose();
+      }
+      _menu = new ContextMenuStrip();
+      AddMenuItems(_menu.Items, _items);
       Point at = ButtonBounds.IsEmpty ? tb.PointToClient(Control.MousePosition) : new Point(ButtonBounds.Left, ButtonBounds.Bottom);
-      menu.Show(tb, at);
+      _menu.Show(tb, at);
     }
 
     private void AddMenuItems(ToolStripItemCollection target, ToolbarItemCollection source)
