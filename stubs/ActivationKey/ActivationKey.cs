@@ -53,7 +53,7 @@ namespace Telrino.OnTime.DataLayer {
 		/// The licensed customer-portal seats less the customer contacts stored.
 		/// </summary>
 		public int GetRemainingCustomerPortalLicenses() {
-			object used = new DataAccess().ExecuteScalar( "SELECT COUNT(*) FROM customer_contacts" );
+			object used = new DataAccess().ExecuteScalar( "SELECT COUNT(*) FROM customercontacts" );
 			return this._customerPortalLicenses - Convert.ToInt32( used );
 		}
 	}
