@@ -34,7 +34,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				AppDomain.CurrentDomain.SetData("AppSettings", new AppSettings { ConString = PaneHost.TestConString });
 				int project = VsDb.AddProject(VsDb.Unique("dialog"), 0);
-				User admin = new Users(PaneHost.TestConString).GetByLoginId("admin");
+				User admin = VsDb.AddUser(true);
 				string name = VsDb.Unique("dialog task");
 				host.Answers["AddEditTaskForm"] = delegate(Form f)
 				{

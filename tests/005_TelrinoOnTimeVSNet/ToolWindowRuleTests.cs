@@ -232,7 +232,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				new Defects(PaneHost.TestConString).AddDefect(new Defect { Name = "c defect", ProjectId = project });
 				// behind the check: an administrator signed in, looking at the new project
 				AppDomain.CurrentDomain.SetData("AppSettings", new AppSettings { ConString = PaneHost.TestConString });
-				User admin = new Users(PaneHost.TestConString).GetByLoginId("admin");
+				User admin = VsDb.AddUser(true);
 				admin.Settings.AddInSettings.SelectedProjectId = project;
 				admin.Settings.AddInSettings.SortString = "[Name] DESC";
 				host.SetField("_currentUser", admin);

@@ -16,10 +16,11 @@ namespace Telrino.Tests.OnTimeVSNet
 			return prefix + DateTime.Now.Ticks + "_" + (++_counter);
 		}
 
-		/// <summary>An active non-administrator with password "pw".</summary>
-		public static User AddUser()
+		/// <summary>An active user with password "pw" and the settings of a new user.</summary>
+		public static User AddUser(bool isAdmin = false)
 		{
 			User user = new User();
+			user.IsAdmin = isAdmin;
 			user.LoginId = Unique("vs");
 			user.FirstName = "Vera";
 			user.LastName = "Sand";
