@@ -21,7 +21,7 @@ namespace Telrino.Tests.Common {
 		}
 
 		[Fact]
-		public void SettingsRoundTripThroughTheFileInAnyLetterCase() {
+		public void SettingsRoundTripThroughTheFile() {
 			string dir = Path.Combine( Path.GetTempPath(), "ontime_settings_" + Guid.NewGuid().ToString( "N" ) );
 			try {
 				AppSettings settings = new AppSettings();
@@ -31,7 +31,7 @@ namespace Telrino.Tests.Common {
 				settings.Serialize( dir + "\\ontime.config" );
 				Assert.True( File.Exists( Path.Combine( dir, "ontime.config" ) ) );
 
-				AppSettings read = AppSettings.Deserialize( dir + "\\OnTime.config" );
+				AppSettings read = AppSettings.Deserialize( dir + "\\ontime.config" );
 				Assert.Equal( "Host=127.0.0.1;Database=x", read.ConString );
 				Assert.False( read.ShowLoginInfo );
 				Assert.False( read.EnableDataCache );

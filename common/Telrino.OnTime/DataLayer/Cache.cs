@@ -43,13 +43,6 @@ namespace Telrino.OnTime.DataLayer {
 		}
 
 		/// <summary>
-		/// Forgets what is kept under the key, e.g. after its table changed.
-		/// </summary>
-		public static void Reset( string key ) {
-			_items.Remove( key );
-		}
-
-		/// <summary>
 		/// Forgets everything, e.g. after another database was chosen.
 		/// </summary>
 		public static void ResetAll() {

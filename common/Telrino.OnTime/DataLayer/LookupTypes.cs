@@ -4,13 +4,14 @@ using System.Data;
 namespace Telrino.OnTime.DataLayer
 {
 	/// <summary>
-	/// The status list (StatusTypeId, Name, DisplayOrder).
+	/// The status list (StatusTypeId, Name, DisplayOrder). The lookup lists below are kept in the
+	/// Cache per database.
 	/// </summary>
 	public class StatusTypes : DataAccess
 	{
 		public DataSet GetAllDataSet()
 		{
-			return GetDataSet("SELECT statustypeid AS \"StatusTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM statustypes ORDER BY displayorder, name");
+			return Cache.GetDataSet(ConnectionString + "|statustypes", delegate { return GetDataSet("SELECT statustypeid AS \"StatusTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM statustypes ORDER BY displayorder, name"); });
 		}
 	}
 
@@ -21,7 +22,7 @@ namespace Telrino.OnTime.DataLayer
 	{
 		public DataSet GetAllDataSet()
 		{
-			return GetDataSet("SELECT prioritytypeid AS \"PriorityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM prioritytypes ORDER BY displayorder, name");
+			return Cache.GetDataSet(ConnectionString + "|prioritytypes", delegate { return GetDataSet("SELECT prioritytypeid AS \"PriorityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM prioritytypes ORDER BY displayorder, name"); });
 		}
 	}
 
@@ -32,7 +33,7 @@ namespace Telrino.OnTime.DataLayer
 	{
 		public DataSet GetAllDataSet()
 		{
-			return GetDataSet("SELECT severitytypeid AS \"SeverityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM severitytypes ORDER BY displayorder, name");
+			return Cache.GetDataSet(ConnectionString + "|severitytypes", delegate { return GetDataSet("SELECT severitytypeid AS \"SeverityTypeId\", name AS \"Name\", displayorder AS \"DisplayOrder\" FROM severitytypes ORDER BY displayorder, name"); });
 		}
 	}
 
@@ -43,7 +44,7 @@ namespace Telrino.OnTime.DataLayer
 	{
 		public DataSet GetAllDataSet()
 		{
-			return GetDataSet("SELECT timeunittypeid AS \"TimeUnitTypeId\", name AS \"Name\", minutes AS \"Minutes\", displayorder AS \"DisplayOrder\" FROM timeunittypes ORDER BY displayorder, name");
+			return Cache.GetDataSet(ConnectionString + "|timeunittypes", delegate { return GetDataSet("SELECT timeunittypeid AS \"TimeUnitTypeId\", name AS \"Name\", minutes AS \"Minutes\", displayorder AS \"DisplayOrder\" FROM timeunittypes ORDER BY displayorder, name"); });
 		}
 	}
 }

@@ -52,17 +52,14 @@ namespace Telrino.OnTime.Settings {
 		#region Methods
 
 		/// <summary>
-		/// Reads the settings file. A missing file gives defaults. When the exact name is not
-		/// found, a file of the same name in another letter case is used (OnTime.config and
-		/// ontime.config name one file on Windows).
+		/// Reads the settings file. A missing file gives defaults.
 		/// </summary>
 		public static AppSettings Deserialize( string path ) {
-			string file = FindFile( path );
-			if( file == null ) {
+			if( !File.Exists( path ) ) {
 				return new AppSettings();
 			}
 			XmlSerializer serializer = new XmlSerializer( typeof(AppSettings) );
-			using( StreamReader reader = new StreamReader( file ) ) {
+			using( StreamReader reader = new StreamReader( path ) ) {
 				return (AppSettings)serializer.Deserialize( reader );
 			}
 		}
@@ -71,35 +68,14 @@ namespace Telrino.OnTime.Settings {
 		/// Writes the settings file, creating its folder if needed.
 		/// </summary>
 		public void Serialize( string path ) {
-			string file = FindFile( path ) ?? path.Replace( '\\', Path.DirectorySeparatorChar );
-			string dir = Path.GetDirectoryName( file );
+			string dir = Path.GetDirectoryName( path );
 			if( !string.IsNullOrEmpty( dir ) && !Directory.Exists( dir ) ) {
 				Directory.CreateDirectory( dir );
 			}
 			XmlSerializer serializer = new XmlSerializer( typeof(AppSettings) );
-			using( StreamWriter writer = new StreamWriter( file ) ) {
+			using( StreamWriter writer = new StreamWriter( path ) ) {
 				serializer.Serialize( writer, this );
 			}
-		}
-
-		/// <summary>
-		/// The existing file the path names, ignoring the letter case of the file name; null when none.
-		/// </summary>
-		private static string FindFile( string path ) {
-			if( File.Exists( path ) ) {
-				return path;
-			}
-			string normalized = path.Replace( '\\', Path.DirectorySeparatorChar );
-			string dir = Path.GetDirectoryName( normalized );
-			if( string.IsNullOrEmpty( dir ) || !Directory.Exists( dir ) ) {
-				return null;
-			}
-			foreach( string candidate in Directory.GetFiles( dir ) ) {
-				if( string.Equals( Path.GetFileName( candidate ), Path.GetFileName( normalized ), StringComparison.OrdinalIgnoreCase ) ) {
-					return candidate;
-				}
-			}
-			return null;
 		}
 
 		#endregion
