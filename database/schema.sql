@@ -6,58 +6,58 @@
 -- core tables
 
 -- The schema version (OnTimeConstants.CurrentDBVersion).
-CREATE TABLE schema_version (
+CREATE TABLE schemaversion (
 	version integer NOT NULL
 );
-INSERT INTO schema_version (version) VALUES (1);
+INSERT INTO schemaversion (version) VALUES (1);
 
 -- The oldest product versions that can use this database (OnTimeConstants.Current*Version).
-CREATE TABLE min_product_versions (
-	min_ontime_web_version integer NOT NULL,
-	min_email_service_version integer NOT NULL,
-	min_vsnet_version integer NOT NULL
+CREATE TABLE minproductversions (
+	minontimewebversion integer NOT NULL,
+	minemailserviceversion integer NOT NULL,
+	minvsnetversion integer NOT NULL
 );
-INSERT INTO min_product_versions VALUES (1, 1, 1);
+INSERT INTO minproductversions VALUES (1, 1, 1);
 
--- People who sign in. login_id is lower case; password is Security.ComputeHash of the password;
+-- People who sign in. loginid is lower case; password is Security.ComputeHash of the password;
 -- settings is the XML of UserSettings.
 CREATE TABLE users (
-	user_id serial PRIMARY KEY,
-	login_id varchar(50) NOT NULL UNIQUE,
-	windows_id varchar(100) NOT NULL DEFAULT '',
-	first_name varchar(50) NOT NULL DEFAULT '',
-	last_name varchar(50) NOT NULL DEFAULT '',
+	userid serial PRIMARY KEY,
+	loginid varchar(50) NOT NULL UNIQUE,
+	windowsid varchar(100) NOT NULL DEFAULT '',
+	firstname varchar(50) NOT NULL DEFAULT '',
+	lastname varchar(50) NOT NULL DEFAULT '',
 	email varchar(100) NOT NULL DEFAULT '',
 	password varchar(100) NOT NULL DEFAULT '',
-	use_windows_auth boolean NOT NULL DEFAULT false,
-	is_active boolean NOT NULL DEFAULT true,
-	is_admin boolean NOT NULL DEFAULT false,
+	usewindowsauth boolean NOT NULL DEFAULT false,
+	isactive boolean NOT NULL DEFAULT true,
+	isadmin boolean NOT NULL DEFAULT false,
 	settings text
 );
 -- The administrator: login admin, password admin (see README).
-INSERT INTO users (login_id, first_name, last_name, password, is_admin)
+INSERT INTO users (loginid, firstname, lastname, password, isadmin)
 	VALUES ('admin', 'System', 'Administrator', 'jGl25bVBBBW96Qi9Te4V37Fnqchz/Eu4qB9vKrRIqRg=', true);
 
 -- Rights of non-administrators: SecuredFeatures values, and SecuredProjectFeatures values per
--- project (project_id 0 = every project).
-CREATE TABLE user_permissions (
-	user_id integer NOT NULL REFERENCES users ON DELETE CASCADE,
+-- project (projectid 0 = every project).
+CREATE TABLE userpermissions (
+	userid integer NOT NULL REFERENCES users ON DELETE CASCADE,
 	feature integer NOT NULL,
-	PRIMARY KEY (user_id, feature)
+	PRIMARY KEY (userid, feature)
 );
-CREATE TABLE user_project_permissions (
-	user_id integer NOT NULL REFERENCES users ON DELETE CASCADE,
-	project_id integer NOT NULL,
+CREATE TABLE userprojectpermissions (
+	userid integer NOT NULL REFERENCES users ON DELETE CASCADE,
+	projectid integer NOT NULL,
 	feature integer NOT NULL,
-	PRIMARY KEY (user_id, project_id, feature)
+	PRIMARY KEY (userid, projectid, feature)
 );
 
 -- Exceptions recorded by ExceptionPublisher.
-CREATE TABLE exception_log (
-	exception_log_id serial PRIMARY KEY,
-	logged_at timestamp NOT NULL,
-	machine_name varchar(100) NOT NULL,
-	exception_type varchar(200) NOT NULL,
+CREATE TABLE exceptionlog (
+	exceptionlogid serial PRIMARY KEY,
+	loggedat timestamp NOT NULL,
+	machinename varchar(100) NOT NULL,
+	exceptiontype varchar(200) NOT NULL,
 	message text NOT NULL,
 	details text NOT NULL
 );
@@ -187,17 +187,17 @@ INSERT INTO customerportalsettings (name, value) VALUES
 
 -- 004 tables
 
--- POP3 accounts that the e-mail service checks every timer_interval minutes; last_checked is
+-- POP3 accounts that the e-mail service checks every timerinterval minutes; lastchecked is
 -- OnTimeConstants.MinValidDate until the first check.
-CREATE TABLE mail_accounts (
-	account_id serial PRIMARY KEY,
+CREATE TABLE mailaccounts (
+	accountid serial PRIMARY KEY,
 	server varchar(255) NOT NULL,
 	port integer NOT NULL DEFAULT 110,
-	user_name varchar(255) NOT NULL,
+	username varchar(255) NOT NULL,
 	password varchar(255) NOT NULL DEFAULT '',
-	timer_interval integer NOT NULL DEFAULT 5,
-	last_checked timestamp NOT NULL DEFAULT '1900-01-01',
-	is_active boolean NOT NULL DEFAULT true
+	timerinterval integer NOT NULL DEFAULT 5,
+	lastchecked timestamp NOT NULL DEFAULT '1900-01-01',
+	isactive boolean NOT NULL DEFAULT true
 );
 
 -- 005 tables

@@ -26,7 +26,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			var user = new User { LoginId = Unique("user"), FirstName = "Test", LastName = "User", Password = Security.ComputeHash("pw"), IsAdmin = isAdmin, IsActive = isActive };
 			new Users(DataAccess.DefaultConnectionString).AddUser(user);
 			foreach (SecuredFeatures feature in features)
-				Db.ExecuteNonQuery("INSERT INTO user_permissions (user_id, feature) VALUES (@u, @f)", DataAccess.Param("u", user.UserId), DataAccess.Param("f", (int)feature));
+				Db.ExecuteNonQuery("INSERT INTO userpermissions (userid, feature) VALUES (@u, @f)", DataAccess.Param("u", user.UserId), DataAccess.Param("f", (int)feature));
 			return user.LoginId;
 		}
 

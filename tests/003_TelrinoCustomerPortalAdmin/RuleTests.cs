@@ -109,7 +109,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			var other = new Project { Name = top.Name + "Other" };
 			projects.AddProject(other);
 			var user = new Users(DataAccess.DefaultConnectionString).GetByLoginId(PortalDb.AddUser(false, true));
-			PortalDb.Db.ExecuteNonQuery("INSERT INTO user_project_permissions (user_id, project_id, feature) VALUES (@u, @p, @f)",
+			PortalDb.Db.ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
 				DataAccess.Param("u", user.UserId), DataAccess.Param("p", child.ProjectId), DataAccess.Param("f", (int)SecuredProjectFeatures.ViewFeatures));
 			DataTable visible = projects.GetVisibleProjects(user.Permissions).Tables[0];
 			Assert.Equal(new[] { top.ProjectId, child.ProjectId }, visible.Select("Name Like '" + top.Name + "%'", "ProjectId").Select(r => (int)r["ProjectId"]));

@@ -92,7 +92,7 @@ namespace Telrino.Tests.EmailServiceControl {
 
 		[Fact]
 		public void SignIn_OfAUserWhoIsNotAnAdministrator_IsRefused() {
-			new DataAccess( ConString ).ExecuteNonQuery( "INSERT INTO users (login_id, password) VALUES ('clerk004', @pw) ON CONFLICT DO NOTHING", DataAccess.Param( "pw", Security.ComputeHash( "pw" ) ) );
+			new DataAccess( ConString ).ExecuteNonQuery( "INSERT INTO users (loginid, password) VALUES ('clerk004', @pw) ON CONFLICT DO NOTHING", DataAccess.Param( "pw", Security.ComputeHash( "pw" ) ) );
 			using( DialogDriver driver = new DialogDriver( Answer ) )
 			using( MainForm form = Start( ConString ) ) {
 				_login = "clerk004";
@@ -119,9 +119,9 @@ namespace Telrino.Tests.EmailServiceControl {
 					Assert.True( (bool)Call( form, "VerifyDatabaseVersion" ) );
 					Assert.Equal( OnTimeConstants.CurrentEmailServiceDBVersion, new OnTimeDatabase( settings.ConString ).GetDatabaseVersion() );
 
-					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE schema_version SET version = version + 1" );
+					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE schemaversion SET version = version + 1" );
 					Assert.True( (bool)Call( form, "VerifyDatabaseVersion" ) );
-					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE min_product_versions SET min_email_service_version = min_email_service_version + 1" );
+					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE minproductversions SET minemailserviceversion = minemailserviceversion + 1" );
 					Assert.False( (bool)Call( form, "VerifyDatabaseVersion" ) );
 					Assert.StartsWith( "MessageBoxForm: Newer Database: ", driver.Seen[driver.Seen.Count - 1] );
 

@@ -27,7 +27,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			using (PaneHost host = new PaneHost(PaneHost.TestConString))
 			{
 				User user = VsDb.AddUser();
-				new DataAccess(PaneHost.TestConString).ExecuteNonQuery("UPDATE users SET windows_id = @w, use_windows_auth = true WHERE user_id = @u",
+				new DataAccess(PaneHost.TestConString).ExecuteNonQuery("UPDATE users SET windowsid = @w, usewindowsauth = true WHERE userid = @u",
 					DataAccess.Param("w", Environment.UserDomainName + "\\" + Environment.UserName), DataAccess.Param("u", user.UserId));
 				try
 				{
@@ -37,7 +37,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				}
 				finally
 				{
-					new DataAccess(PaneHost.TestConString).ExecuteNonQuery("UPDATE users SET windows_id = '', use_windows_auth = false WHERE user_id = @u", DataAccess.Param("u", user.UserId));
+					new DataAccess(PaneHost.TestConString).ExecuteNonQuery("UPDATE users SET windowsid = '', usewindowsauth = false WHERE userid = @u", DataAccess.Param("u", user.UserId));
 				}
 			}
 		}

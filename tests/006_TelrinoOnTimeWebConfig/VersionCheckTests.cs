@@ -44,7 +44,7 @@ namespace Telrino.Tests.WebConfig {
 
 		[Fact]
 		public void OlderDatabaseNeedsTheUpgradeWizard() {
-			Sql( "UPDATE schema_version SET version = 0" );
+			Sql( "UPDATE schemaversion SET version = 0" );
 			Form shown = null;
 			Assert.False( Verify( _conString, new ModalDriver( delegate( Form wizard ) { shown = wizard; wizard.DialogResult = DialogResult.Cancel; } ) ) );
 			Assert.IsType<UpgradeDbWizard>( shown );
@@ -54,8 +54,8 @@ namespace Telrino.Tests.WebConfig {
 		[InlineData( OnTimeConstants.CurrentWebProductVersion, true )]
 		[InlineData( OnTimeConstants.CurrentWebProductVersion + 1, false )]
 		public void NewerDatabasePassesOnlyWithFittingMinimum( int minWebVersion, bool passes ) {
-			Sql( "UPDATE schema_version SET version = " + ( OnTimeConstants.CurrentWebDBVersion + 1 ) );
-			Sql( "UPDATE min_product_versions SET min_ontime_web_version = " + minWebVersion );
+			Sql( "UPDATE schemaversion SET version = " + ( OnTimeConstants.CurrentWebDBVersion + 1 ) );
+			Sql( "UPDATE minproductversions SET minontimewebversion = " + minWebVersion );
 			ModalDriver driver = passes ? new ModalDriver() : new ModalDriver( ModalDriver.Answer( DialogResult.OK ) );
 			Assert.Equal( passes, Verify( _conString, driver ) );
 			if( !passes ) {
@@ -65,7 +65,7 @@ namespace Telrino.Tests.WebConfig {
 
 		[Fact]
 		public void PermissionDeniedIsReported() {
-			Sql( "REVOKE SELECT ON schema_version FROM ontime" );
+			Sql( "REVOKE SELECT ON schemaversion FROM ontime" );
 			ModalDriver driver = new ModalDriver( ModalDriver.Answer( DialogResult.OK ) );
 			Assert.False( Verify( _conString, driver ) );
 			Assert.StartsWith( "The database user may not read the database version.", driver.Messages[0] );

@@ -84,8 +84,8 @@ namespace Telrino.OnTime.DataLayer {
 				Items.Duration( "d.actualminutes" ) + " AS \"ActualDuration\", d.actualminutes AS \"ActualMinutes\", d.buildnumber AS \"BuildNumber\", " +
 				"d.buildnumberoffix AS \"BuildNumberOfFix\", d.datefound AS \"DateFound\", d.datefixed AS \"DateFixed\", d.lastupdateddatetime AS \"LastUpdatedDateTime\", " +
 				"d.description AS \"Description\", d.notes AS \"Notes\", d.replicationprocedures AS \"ReplicationProcedures\", d.resolution AS \"Resolution\" " +
-				"FROM defects d LEFT JOIN projects p ON p.projectid = d.projectid LEFT JOIN users a ON a.user_id = d.assignedtoid " +
-				"LEFT JOIN users r ON r.user_id = d.reportedbyid LEFT JOIN statustypes s ON s.statustypeid = d.statustypeid " +
+				"FROM defects d LEFT JOIN projects p ON p.projectid = d.projectid LEFT JOIN users a ON a.userid = d.assignedtoid " +
+				"LEFT JOIN users r ON r.userid = d.reportedbyid LEFT JOIN statustypes s ON s.statustypeid = d.statustypeid " +
 				"LEFT JOIN workflowsteps w ON w.workflowstepid = d.workflowstepid LEFT JOIN prioritytypes pr ON pr.prioritytypeid = d.prioritytypeid " +
 				"LEFT JOIN severitytypes sv ON sv.severitytypeid = d.severitytypeid WHERE " + Items.ProjectCondition( "d.projectid" ) + " ORDER BY d.defectid",
 				Param( "project", projectId ) ), "DefectId" );

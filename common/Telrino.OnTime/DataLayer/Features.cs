@@ -78,8 +78,8 @@ namespace Telrino.OnTime.DataLayer {
 				Items.Duration( "f.actualminutes" ) + " AS \"ActualDuration\", f.actualminutes AS \"ActualMinutes\", f.plannedbuildnumber AS \"PlannedBuildNumber\", " +
 				"f.startdate AS \"StartDate\", f.duedate AS \"DueDate\", f.completiondate AS \"CompletionDate\", f.lastupdateddatetime AS \"LastUpdatedDateTime\", " +
 				"f.description AS \"Description\", f.notes AS \"Notes\" " +
-				"FROM features f LEFT JOIN projects p ON p.projectid = f.projectid LEFT JOIN users a ON a.user_id = f.assignedtoid " +
-				"LEFT JOIN users r ON r.user_id = f.requestedbyid LEFT JOIN statustypes s ON s.statustypeid = f.statustypeid " +
+				"FROM features f LEFT JOIN projects p ON p.projectid = f.projectid LEFT JOIN users a ON a.userid = f.assignedtoid " +
+				"LEFT JOIN users r ON r.userid = f.requestedbyid LEFT JOIN statustypes s ON s.statustypeid = f.statustypeid " +
 				"LEFT JOIN workflowsteps w ON w.workflowstepid = f.workflowstepid LEFT JOIN prioritytypes pr ON pr.prioritytypeid = f.prioritytypeid " +
 				"WHERE " + Items.ProjectCondition( "f.projectid" ) + " ORDER BY f.featureid",
 				Param( "project", projectId ) ), "FeatureId" );

@@ -30,7 +30,7 @@ namespace Telrino.OnTime.DataLayer {
 		/// A user's full name from the users table alias.
 		/// </summary>
 		internal static string UserName( string alias ) {
-			return "COALESCE(trim(" + alias + ".first_name || ' ' || " + alias + ".last_name), '')";
+			return "COALESCE(trim(" + alias + ".firstname || ' ' || " + alias + ".lastname), '')";
 		}
 
 		/// <summary>

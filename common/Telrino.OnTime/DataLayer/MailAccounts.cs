@@ -4,11 +4,11 @@ using Npgsql;
 
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
-	/// Reads and writes the POP3 accounts that the e-mail service checks (table mail_accounts).
+	/// Reads and writes the POP3 accounts that the e-mail service checks (table mailaccounts).
 	/// </summary>
 	public class MailAccounts : DataAccess {
 
-		private const string SelectAccounts = "SELECT account_id AS \"AccountId\", server AS \"Server\", port AS \"Port\", user_name AS \"UserName\", password AS \"Password\", timer_interval AS \"TimerInterval\", last_checked AS \"LastCheckedDateTime\", is_active AS \"IsActive\" FROM mail_accounts ";
+		private const string SelectAccounts = "SELECT accountid AS \"AccountId\", server AS \"Server\", port AS \"Port\", username AS \"UserName\", password AS \"Password\", timerinterval AS \"TimerInterval\", lastchecked AS \"LastCheckedDateTime\", isactive AS \"IsActive\" FROM mailaccounts ";
 
 		#region Constructor
 
@@ -30,14 +30,14 @@ namespace Telrino.OnTime.DataLayer {
 		/// TimerInterval (minutes), LastCheckedDateTime and IsActive, none of them null.
 		/// </summary>
 		public DataSet GetAllDataSet() {
-			return GetDataSet( SelectAccounts + "ORDER BY server, user_name, account_id" );
+			return GetDataSet( SelectAccounts + "ORDER BY server, username, accountid" );
 		}
 
 		/// <summary>
 		/// The account, or null.
 		/// </summary>
 		public MailAccount GetByAccountId( int accountId ) {
-			DataTable table = GetDataSet( SelectAccounts + "WHERE account_id = @id", Param( "id", accountId ) ).Tables[0];
+			DataTable table = GetDataSet( SelectAccounts + "WHERE accountid = @id", Param( "id", accountId ) ).Tables[0];
 			return table.Rows.Count == 0 ? null : new MailAccount( table.Rows[0] );
 		}
 
@@ -48,22 +48,22 @@ namespace Telrino.OnTime.DataLayer {
 		public void Save( MailAccount account ) {
 			NpgsqlParameter[] parameters = { Param( "server", account.Server ), Param( "port", account.Port ), Param( "user", account.UserName ), Param( "password", account.Password ), Param( "interval", account.TimerInterval ), Param( "active", account.IsActive ), Param( "id", account.AccountId ) };
 			if( account.AccountId == 0 ) {
-				account.AccountId = (int)ExecuteScalar( "INSERT INTO mail_accounts (server, port, user_name, password, timer_interval, is_active) VALUES (@server, @port, @user, @password, @interval, @active) RETURNING account_id", parameters );
+				account.AccountId = (int)ExecuteScalar( "INSERT INTO mailaccounts (server, port, username, password, timerinterval, isactive) VALUES (@server, @port, @user, @password, @interval, @active) RETURNING accountid", parameters );
 			}
 			else {
-				ExecuteNonQuery( "UPDATE mail_accounts SET server = @server, port = @port, user_name = @user, password = @password, timer_interval = @interval, is_active = @active WHERE account_id = @id", parameters );
+				ExecuteNonQuery( "UPDATE mailaccounts SET server = @server, port = @port, username = @user, password = @password, timerinterval = @interval, isactive = @active WHERE accountid = @id", parameters );
 			}
 		}
 
 		public void Delete( int accountId ) {
-			ExecuteNonQuery( "DELETE FROM mail_accounts WHERE account_id = @id", Param( "id", accountId ) );
+			ExecuteNonQuery( "DELETE FROM mailaccounts WHERE accountid = @id", Param( "id", accountId ) );
 		}
 
 		/// <summary>
 		/// Records when the account was last checked.
 		/// </summary>
 		public void UpdateLastChecked( int accountId, DateTime checkedAt ) {
-			ExecuteNonQuery( "UPDATE mail_accounts SET last_checked = @checked WHERE account_id = @id", Param( "checked", checkedAt ), Param( "id", accountId ) );
+			ExecuteNonQuery( "UPDATE mailaccounts SET lastchecked = @checked WHERE accountid = @id", Param( "checked", checkedAt ), Param( "id", accountId ) );
 		}
 
 		#endregion

@@ -1,6 +1,6 @@
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
-	/// The oldest product versions that can use the database (table min_product_versions).
+	/// The oldest product versions that can use the database (table minproductversions).
 	/// </summary>
 	public class MinProductVersions {
 		public int MinOnTimeWebVersion;

@@ -3,7 +3,7 @@ using System;
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// Versions of this build and of the database schema it expects, and other fixed values.
-	/// The database keeps its schema version in schema_version and, in min_product_versions, the
+	/// The database keeps its schema version in schemaversion and, in minproductversions, the
 	/// oldest product versions that can still use it.
 	/// </summary>
 	public sealed class OnTimeConstants {

@@ -48,7 +48,7 @@ namespace Telrino.OnTime.DataLayer {
 		/// </summary>
 		public int GetDatabaseVersion() {
 			try {
-				object version = ExecuteScalar( "SELECT MAX(version) FROM schema_version" );
+				object version = ExecuteScalar( "SELECT MAX(version) FROM schemaversion" );
 				return version == null ? 0 : Convert.ToInt32( version );
 			}
 			catch( PostgresException e ) when( e.SqlState == "42P01" ) {
@@ -62,7 +62,7 @@ namespace Telrino.OnTime.DataLayer {
 		public MinProductVersions GetMinProductVersions() {
 			DataSet ds;
 			try {
-				ds = GetDataSet( "SELECT min_ontime_web_version, min_email_service_version, min_vsnet_version FROM min_product_versions" );
+				ds = GetDataSet( "SELECT minontimewebversion, minemailserviceversion, minvsnetversion FROM minproductversions" );
 			}
 			catch( PostgresException e ) when( e.SqlState == "42P01" ) {
 				return null;
@@ -72,9 +72,9 @@ namespace Telrino.OnTime.DataLayer {
 			}
 			DataRow row = ds.Tables[0].Rows[0];
 			MinProductVersions versions = new MinProductVersions();
-			versions.MinOnTimeWebVersion = Convert.ToInt32( row["min_ontime_web_version"] );
-			versions.MinEmailServiceVersion = Convert.ToInt32( row["min_email_service_version"] );
-			versions.MinVSNetVersion = Convert.ToInt32( row["min_vsnet_version"] );
+			versions.MinOnTimeWebVersion = Convert.ToInt32( row["minontimewebversion"] );
+			versions.MinEmailServiceVersion = Convert.ToInt32( row["minemailserviceversion"] );
+			versions.MinVSNetVersion = Convert.ToInt32( row["minvsnetversion"] );
 			return versions;
 		}
 

@@ -5,7 +5,7 @@ using System.Data;
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// The rights of one user: administrators have every right; others have the features in
-	/// user_permissions and the project features in user_project_permissions, where project 0
+	/// userpermissions and the project features in userprojectpermissions, where project 0
 	/// stands for every project. The rows are read once and kept until ResetCache.
 	/// </summary>
 	public class Permissions : DataAccess {
@@ -40,7 +40,7 @@ namespace Telrino.OnTime.DataLayer {
 			}
 			if( this._features == null ) {
 				ArrayList features = new ArrayList();
-				foreach( DataRow row in GetDataSet( "SELECT feature FROM user_permissions WHERE user_id = @user", Param( "user", this._userId ) ).Tables[0].Rows ) {
+				foreach( DataRow row in GetDataSet( "SELECT feature FROM userpermissions WHERE userid = @user", Param( "user", this._userId ) ).Tables[0].Rows ) {
 					features.Add( Convert.ToInt32( row[0] ) );
 				}
 				this._features = features;
@@ -58,7 +58,7 @@ namespace Telrino.OnTime.DataLayer {
 			}
 			string filter = "feature = " + (int)feature;
 			if( projectId > 0 ) {
-				filter += " AND (project_id = 0 OR project_id = " + projectId + ")";
+				filter += " AND (projectid = 0 OR projectid = " + projectId + ")";
 			}
 			return GetProjectFeatures().Select( filter ).Length > 0;
 		}
@@ -73,7 +73,7 @@ namespace Telrino.OnTime.DataLayer {
 			}
 			ArrayList ids = new ArrayList();
 			foreach( DataRow row in GetProjectFeatures().Select( "feature = " + (int)feature ) ) {
-				int id = Convert.ToInt32( row["project_id"] );
+				int id = Convert.ToInt32( row["projectid"] );
 				if( id == 0 ) {
 					return new int[] { 0 };
 				}
@@ -92,7 +92,7 @@ namespace Telrino.OnTime.DataLayer {
 
 		private DataTable GetProjectFeatures() {
 			if( this._projectFeatures == null ) {
-				this._projectFeatures = GetDataSet( "SELECT project_id, feature FROM user_project_permissions WHERE user_id = @user", Param( "user", this._userId ) ).Tables[0];
+				this._projectFeatures = GetDataSet( "SELECT projectid, feature FROM userprojectpermissions WHERE userid = @user", Param( "user", this._userId ) ).Tables[0];
 			}
 			return this._projectFeatures;
 		}

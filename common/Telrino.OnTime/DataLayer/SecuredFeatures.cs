@@ -1,6 +1,6 @@
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
-	/// Rights that hold for the whole installation. The numbers are stored in user_permissions.feature.
+	/// Rights that hold for the whole installation. The numbers are stored in userpermissions.feature.
 	/// </summary>
 	public enum SecuredFeatures {
 		Administration = 1,

@@ -1,6 +1,6 @@
 namespace Telrino.OnTime.DataLayer {
 	/// <summary>
-	/// Rights that hold per project. The numbers are stored in user_project_permissions.feature.
+	/// Rights that hold per project. The numbers are stored in userprojectpermissions.feature.
 	/// </summary>
 	public enum SecuredProjectFeatures {
 		ViewDefects = 1,

@@ -71,7 +71,7 @@ namespace Telrino.OnTime.DataLayer {
 				"t.completiondate AS \"CompletionDate\", t.lastupdateddatetime AS \"LastUpdatedDateTime\", COALESCE(c.name, '') AS \"Category\", " +
 				"COALESCE(c.displayorder, 0) AS \"CategoryDisplayOrder\", t.ispublic AS \"IsPublic\", t.iscompleted AS \"IsCompleted\", " +
 				"t.relateditemid AS \"RelatedItemId\", t.relateditemtype AS \"RelatedItemType\", t.notes AS \"Notes\" " +
-				"FROM tasks t LEFT JOIN projects p ON p.projectid = t.projectid LEFT JOIN users a ON a.user_id = t.assignedtoid " +
+				"FROM tasks t LEFT JOIN projects p ON p.projectid = t.projectid LEFT JOIN users a ON a.userid = t.assignedtoid " +
 				"LEFT JOIN categorytypes c ON c.categorytypeid = t.categorytypeid " +
 				"WHERE " + Items.ProjectCondition( "t.projectid" ) + " AND (@completed OR NOT t.iscompleted) ORDER BY t.taskid",
 				Param( "project", projectId ), Param( "completed", showCompleted ) ), "TaskId" );

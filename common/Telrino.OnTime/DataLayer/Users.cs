@@ -7,7 +7,7 @@ namespace Telrino.OnTime.DataLayer {
 	/// </summary>
 	public class Users : DataAccess {
 
-		private const string SelectUser = "SELECT user_id, login_id, windows_id, first_name, last_name, email, password, use_windows_auth, is_active, is_admin, settings FROM users ";
+		private const string SelectUser = "SELECT userid, loginid, windowsid, firstname, lastname, email, password, usewindowsauth, isactive, isadmin, settings FROM users ";
 
 		#region Constructor
 
@@ -28,14 +28,14 @@ namespace Telrino.OnTime.DataLayer {
 		/// The user, or null.
 		/// </summary>
 		public User GetByUserId( int userId ) {
-			return GetUser( SelectUser + "WHERE user_id = @id", Param( "id", userId ) );
+			return GetUser( SelectUser + "WHERE userid = @id", Param( "id", userId ) );
 		}
 
 		/// <summary>
 		/// The user with this (lower-case) login id, or null.
 		/// </summary>
 		public User GetByLoginId( string loginId ) {
-			return GetUser( SelectUser + "WHERE login_id = @login", Param( "login", loginId ) );
+			return GetUser( SelectUser + "WHERE loginid = @login", Param( "login", loginId ) );
 		}
 
 		/// <summary>
@@ -45,21 +45,21 @@ namespace Telrino.OnTime.DataLayer {
 			if( string.IsNullOrEmpty( windowsId ) ) {
 				return null;
 			}
-			return GetUser( SelectUser + "WHERE lower(windows_id) = lower(@windows)", Param( "windows", windowsId ) );
+			return GetUser( SelectUser + "WHERE lower(windowsid) = lower(@windows)", Param( "windows", windowsId ) );
 		}
 
 		/// <summary>
 		/// All users, a fresh table on every call: UserId, FirstName, LastName, LoginId, Email, IsActive.
 		/// </summary>
 		public DataSet GetAllDataSet() {
-			return GetDataSet( "SELECT user_id AS \"UserId\", first_name AS \"FirstName\", last_name AS \"LastName\", login_id AS \"LoginId\", email AS \"Email\", is_active AS \"IsActive\" FROM users ORDER BY last_name, first_name" );
+			return GetDataSet( "SELECT userid AS \"UserId\", firstname AS \"FirstName\", lastname AS \"LastName\", loginid AS \"LoginId\", email AS \"Email\", isactive AS \"IsActive\" FROM users ORDER BY lastname, firstname" );
 		}
 
 		/// <summary>
 		/// Stores the user's settings.
 		/// </summary>
 		public void UpdateUserSettings( User user ) {
-			ExecuteNonQuery( "UPDATE users SET settings = @settings WHERE user_id = @id",
+			ExecuteNonQuery( "UPDATE users SET settings = @settings WHERE userid = @id",
 				Param( "settings", user.Settings.Serialize() ), Param( "id", user.UserId ) );
 		}
 
@@ -68,8 +68,8 @@ namespace Telrino.OnTime.DataLayer {
 		/// </summary>
 		public void AddUser( User user ) {
 			user.UserId = Convert.ToInt32( ExecuteScalar(
-				"INSERT INTO users (login_id, windows_id, first_name, last_name, email, password, use_windows_auth, is_active, is_admin, settings) " +
-				"VALUES (@login, @windows, @first, @last, @email, @password, @windowsAuth, @active, @admin, @settings) RETURNING user_id",
+				"INSERT INTO users (loginid, windowsid, firstname, lastname, email, password, usewindowsauth, isactive, isadmin, settings) " +
+				"VALUES (@login, @windows, @first, @last, @email, @password, @windowsAuth, @active, @admin, @settings) RETURNING userid",
 				Param( "login", user.LoginId.ToLower() ), Param( "windows", user.WindowsId ), Param( "first", user.FirstName ),
 				Param( "last", user.LastName ), Param( "email", user.Email ), Param( "password", user.Password ),
 				Param( "windowsAuth", user.UseWindowsAuth ), Param( "active", user.IsActive ), Param( "admin", user.IsAdmin ),
@@ -84,16 +84,16 @@ namespace Telrino.OnTime.DataLayer {
 			DataRow row = table.Rows[0];
 			User user = new User();
 			user.ConString = this.ConnectionString;
-			user.UserId = (int)row["user_id"];
-			user.LoginId = row["login_id"] as string ?? "";
-			user.WindowsId = row["windows_id"] as string ?? "";
-			user.FirstName = row["first_name"] as string ?? "";
-			user.LastName = row["last_name"] as string ?? "";
+			user.UserId = (int)row["userid"];
+			user.LoginId = row["loginid"] as string ?? "";
+			user.WindowsId = row["windowsid"] as string ?? "";
+			user.FirstName = row["firstname"] as string ?? "";
+			user.LastName = row["lastname"] as string ?? "";
 			user.Email = row["email"] as string ?? "";
 			user.Password = row["password"] as string ?? "";
-			user.UseWindowsAuth = (bool)row["use_windows_auth"];
-			user.IsActive = (bool)row["is_active"];
-			user.IsAdmin = (bool)row["is_admin"];
+			user.UseWindowsAuth = (bool)row["usewindowsauth"];
+			user.IsActive = (bool)row["isactive"];
+			user.IsAdmin = (bool)row["isadmin"];
 			user.Settings = UserSettings.Deserialize( row["settings"] as string );
 			return user;
 		}

@@ -4,7 +4,7 @@ using Telrino.OnTime.DataLayer;
 
 namespace Telrino.Common.ExceptionManagement {
 	/// <summary>
-	/// Records exceptions in the table exception_log of the database ConnectionString names;
+	/// Records exceptions in the table exceptionlog of the database ConnectionString names;
 	/// without one, or when that fails, through Trace.
 	/// </summary>
 	public class ExceptionPublisher {
@@ -21,7 +21,7 @@ namespace Telrino.Common.ExceptionManagement {
 			try {
 				if( !string.IsNullOrEmpty( ConnectionString ) ) {
 					new DataAccess( ConnectionString ).ExecuteNonQuery(
-						"INSERT INTO exception_log (logged_at, machine_name, exception_type, message, details) VALUES (now(), @machine, @type, @message, @details)",
+						"INSERT INTO exceptionlog (loggedat, machinename, exceptiontype, message, details) VALUES (now(), @machine, @type, @message, @details)",
 						DataAccess.Param( "machine", Environment.MachineName ),
 						DataAccess.Param( "type", e.GetType().FullName ),
 						DataAccess.Param( "message", e.Message ),
