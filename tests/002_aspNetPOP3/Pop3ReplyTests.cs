@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using aspNetPOP3;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.Pop3
 {
@@ -134,11 +135,6 @@ namespace Telrino.Tests.Pop3
 			SetField(pop, "responseEncoding", Encoding.ASCII);
 			SetField(pop, "encoding", Encoding.ASCII);
 			return pop;
-		}
-
-		private static void SetField(POP3 pop, string name, object value)
-		{
-			typeof(POP3).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pop, value);
 		}
 
 		private static byte[] Read(POP3 pop, StringHolder command, bool isMultiLineMode)

@@ -8,6 +8,7 @@ using Telrino.Common.Utilities;
 using Telrino.CustomerPortalAdmin;
 using Telrino.OnTime.DataLayer;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.CustomerPortalAdmin
 {
@@ -17,42 +18,29 @@ namespace Telrino.Tests.CustomerPortalAdmin
 	/// </summary>
 	public class AddEditCustomerTests
 	{
-		private static void Set(object target, string field, object value)
-		{
-			for (Type type = typeof(AddEditCustomer); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null) { info.SetValue(target, value); return; }
-			}
-			throw new ArgumentException(field);
-		}
-
-		private static object Get(object target, string field) =>
-			typeof(AddEditCustomer).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-
 		/// <summary>Clicks Add (id 0) or Update; returns the page and where it redirected to (null when it stayed).</summary>
 		private static AddEditCustomer Save(int contactId, string company, string email, string password, out string redirect)
 		{
 			var context = new HttpContext(new HttpRequest("AddEditCustomer.aspx", "http://127.0.0.1/AddEditCustomer.aspx", ""), new HttpResponse(new StringWriter()));
 			// System.Web.UI.Page can't be constructed outside a hosted site under Mono: an uninitialised page gets the response it uses
 			var page = (AddEditCustomer)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AddEditCustomer));
-			Set(page, "_response", context.Response);
-			Set(page, "rm", new ResourceManager("Telrino.CustomerPortalAdmin.CustomerPortalAdmin", typeof(AddEditCustomer).Assembly));
-			Set(page, "_contactIdToEdit", contactId);
+			SetField(page, "_response", context.Response);
+			SetField(page, "rm", new ResourceManager("Telrino.CustomerPortalAdmin.CustomerPortalAdmin", typeof(AddEditCustomer).Assembly));
+			SetField(page, "_contactIdToEdit", contactId);
 			CustomerContact contact = contactId > 0 ? new CustomerContacts().GetByCustomerContactId(contactId) : new CustomerContact { Status = CustomerContactStatus.Approved };
-			Set(page, "_contact", contact);
-			Set(page, "companyTextbox", new TextBox { Text = company });
-			Set(page, "companyUrlTextbox", new TextBox { Text = "http://" + company + ".test" });
-			Set(page, "firstNameTextbox", new TextBox { Text = "Bo" });
-			Set(page, "lastNameTextbox", new TextBox { Text = "Smith" });
-			Set(page, "emailTextbox", new TextBox { Text = email });
-			Set(page, "phoneTextbox", new TextBox { Text = "555-1" });
-			Set(page, "passwordTextbox", new TextBox { Text = password });
-			Set(page, "emailRequiredFieldValidator", new RequiredFieldValidator());
+			SetField(page, "_contact", contact);
+			SetField(page, "companyTextbox", new TextBox { Text = company });
+			SetField(page, "companyUrlTextbox", new TextBox { Text = "http://" + company + ".test" });
+			SetField(page, "firstNameTextbox", new TextBox { Text = "Bo" });
+			SetField(page, "lastNameTextbox", new TextBox { Text = "Smith" });
+			SetField(page, "emailTextbox", new TextBox { Text = email });
+			SetField(page, "phoneTextbox", new TextBox { Text = "555-1" });
+			SetField(page, "passwordTextbox", new TextBox { Text = password });
+			SetField(page, "emailRequiredFieldValidator", new RequiredFieldValidator());
 			redirect = null;
 			try
 			{
-				typeof(AddEditCustomer).GetMethod("updateButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, EventArgs.Empty });
+				Call(page, "updateButton_Click", null, EventArgs.Empty);
 			}
 			catch (TargetInvocationException e) when (e.InnerException is System.Threading.ThreadAbortException)
 			{
@@ -109,7 +97,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			PortalDb.AddContact(company, company + "@test.example", CustomerContactStatus.Approved);
 			AddEditCustomer page = Save(0, company + "X", company + "@test.example", "pw", out string redirect);
 			Assert.Null(redirect);
-			var validator = (RequiredFieldValidator)Get(page, "emailRequiredFieldValidator");
+			var validator = Field<RequiredFieldValidator>(page, "emailRequiredFieldValidator");
 			Assert.False(validator.IsValid);
 			Assert.Equal("A customer with this e-mail address already exists.", validator.ErrorMessage);
 			Assert.Null(new Customers().GetByCompanyName(company + "X"));

@@ -3,7 +3,9 @@ using System.Data;
 using System.Windows.Forms;
 using Telrino.OnTime.DataLayer;
 using Telrino.OnTime.EmailServiceController;
+using Telrino.Tests.Common;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 using static Telrino.Tests.EmailServiceControl.Fixture;
 
 namespace Telrino.Tests.EmailServiceControl {
@@ -106,7 +108,7 @@ namespace Telrino.Tests.EmailServiceControl {
 		public void DeleteAccount_AfterYes_LeavesTheListAndTheDatabase() {
 			int id = SaveAccount( "delete.test", 5, true );
 			using( EmailAccountListForm form = new EmailAccountListForm() )
-			using( DialogDriver driver = new DialogDriver( null ) ) {
+			using( ModalDriver driver = Dialogs( null ) ) {
 				form.Show();
 				Item( form, id );
 				Click( form, "deleteAccountButon" );

@@ -9,13 +9,15 @@ using Telrino.OnTime.DataLayer;
 using Telrino.OnTime.EmailServiceController;
 using Telrino.OnTime.Settings;
 using Telrino.OnTimeConfiguration;
+using Telrino.Tests.Common;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 using static Telrino.Tests.EmailServiceControl.Fixture;
 
 namespace Telrino.Tests.EmailServiceControl {
 	/// <summary>
 	/// Starting the program (connection, sign-in and version checks) and its tray menu; the
-	/// dialogs are answered by a DialogDriver.
+	/// dialogs are answered by a ModalDriver.
 	/// </summary>
 	public class MainFormTests {
 		private string _login = "admin", _password = "admin";
@@ -62,7 +64,7 @@ namespace Telrino.Tests.EmailServiceControl {
 
 		[Fact]
 		public void Start_AsTheAdministrator_OpensWithServiceButtonsOffAndTheTrayMenuOn() {
-			using( DialogDriver driver = new DialogDriver( Answer ) )
+			using( ModalDriver driver = Dialogs( Answer ) )
 			using( MainForm form = Start( ConString ) ) {
 				Assert.Equal( "E-mail Service Control", form.Text );
 				// Mono's ServiceController throws NotImplementedException; the code reports it as it is.
@@ -82,7 +84,7 @@ namespace Telrino.Tests.EmailServiceControl {
 
 		[Fact]
 		public void Start_AgainstAnUnreachableDatabase_AsksForIt_AndChecksTheOneChosen() {
-			using( DialogDriver driver = new DialogDriver( Answer ) )
+			using( ModalDriver driver = Dialogs( Answer ) )
 			using( MainForm form = Start( WithPort( ConString, 1 ) ) ) {
 				Assert.StartsWith( "DatabaseConnectionForm", driver.Seen[0] );
 				Assert.StartsWith( "LoginForm", driver.Seen[1] );
@@ -93,7 +95,7 @@ namespace Telrino.Tests.EmailServiceControl {
 		[Fact]
 		public void SignIn_OfAUserWhoIsNotAnAdministrator_IsRefused() {
 			new DataAccess( ConString ).ExecuteNonQuery( "INSERT INTO users (login_id, password) VALUES ('clerk004', @pw) ON CONFLICT DO NOTHING", DataAccess.Param( "pw", Security.ComputeHash( "pw" ) ) );
-			using( DialogDriver driver = new DialogDriver( Answer ) )
+			using( ModalDriver driver = Dialogs( Answer ) )
 			using( MainForm form = Start( ConString ) ) {
 				_login = "clerk004";
 				_password = "pw";
@@ -108,7 +110,7 @@ namespace Telrino.Tests.EmailServiceControl {
 			NpgsqlConnectionStringBuilder builder = new NpgsqlConnectionStringBuilder( ConString );
 			builder.Database = name;
 			new DataAccess( ConString ).ExecuteNonQuery( "CREATE DATABASE " + name );
-			using( DialogDriver driver = new DialogDriver( Answer ) )
+			using( ModalDriver driver = Dialogs( Answer ) )
 			using( MainForm form = Start( ConString ) ) {
 				AppSettings settings = Field<AppSettings>( form, "_settings" );
 				try {
@@ -139,7 +141,7 @@ namespace Telrino.Tests.EmailServiceControl {
 
 		[Fact]
 		public void TrayMenu_OpensTheAccountsListAndTheDatabaseDialog() {
-			using( DialogDriver driver = new DialogDriver( Answer ) )
+			using( ModalDriver driver = Dialogs( Answer ) )
 			using( MainForm form = Start( ConString ) ) {
 				int seen = driver.Seen.Count;
 				Field<MenuItem>( form, "manageAccountsMenuItem" ).PerformClick();

@@ -1,11 +1,11 @@
 using System;
 using System.Data;
-using System.Reflection;
 using System.Windows.Forms;
 using Telrino.OnTime.DataLayer;
 using Telrino.OnTime.Settings;
 using Telrino.OnTimeWinControls;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.OnTimeVSNet
 {
@@ -15,18 +15,6 @@ namespace Telrino.Tests.OnTimeVSNet
 	/// </summary>
 	public class DialogTests
 	{
-		private static T Get<T>(Form f, string name)
-		{
-			Type t = f.GetType();
-			FieldInfo field = null;
-			while (field == null && t != null)
-			{
-				field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-				t = t.BaseType;
-			}
-			return (T)field.GetValue(f);
-		}
-
 		[Fact]
 		public void AddEditTaskForm_StoresTheTaskForTheUserInTheChosenProject()
 		{
@@ -38,10 +26,9 @@ namespace Telrino.Tests.OnTimeVSNet
 				string name = VsDb.Unique("dialog task");
 				host.Answers["AddEditTaskForm"] = delegate(Form f)
 				{
-					Get<TextBox>(f, "nameTextBox").Text = name;
-					Get<TextBox>(f, "notesTextBox").Text = "by the dialog";
-					Get<Button>(f, "okButton").PerformClick();
-					return f.DialogResult;
+					Field<TextBox>(f, "nameTextBox").Text = name;
+					Field<TextBox>(f, "notesTextBox").Text = "by the dialog";
+					Click(f, "okButton");
 				};
 
 				AddEditTaskForm form = new AddEditTaskForm();
@@ -68,11 +55,11 @@ namespace Telrino.Tests.OnTimeVSNet
 				grid.SetSettings("");
 				host.Answers["EditGridSettingsForm"] = delegate(Form f)
 				{
-					CheckedListBox list = Get<CheckedListBox>(f, "columnsListBox");
+					CheckedListBox list = Field<CheckedListBox>(f, "columnsListBox");
 					list.SetItemChecked(0, false);
 					list.SelectedIndex = 2;
-					Get<Button>(f, "upButton").PerformClick();
-					return DialogResult.Cancel;
+					Click(f, "upButton");
+					f.DialogResult = DialogResult.Cancel;
 				};
 				EditGridSettingsForm form = new EditGridSettingsForm();
 				form.Settings = grid;
@@ -81,12 +68,11 @@ namespace Telrino.Tests.OnTimeVSNet
 
 				host.Answers["EditGridSettingsForm"] = delegate(Form f)
 				{
-					CheckedListBox list = Get<CheckedListBox>(f, "columnsListBox");
+					CheckedListBox list = Field<CheckedListBox>(f, "columnsListBox");
 					list.SetItemChecked(0, false);
 					list.SelectedIndex = 2;
-					Get<Button>(f, "upButton").PerformClick();
-					Get<Button>(f, "okButton").PerformClick();
-					return f.DialogResult;
+					Click(f, "upButton");
+					Click(f, "okButton");
 				};
 				form = new EditGridSettingsForm();
 				form.Settings = grid;

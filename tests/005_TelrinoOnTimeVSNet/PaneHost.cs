@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
 using Telrino.OnTime.Settings;
 using Telrino.OnTimeVSNet;
+using Telrino.Tests.Common;
 
 namespace Telrino.Tests.OnTimeVSNet
 {
@@ -22,14 +22,11 @@ namespace Telrino.Tests.OnTimeVSNet
 		public static readonly string TestConString = Environment.GetEnvironmentVariable("ONTIME_TEST_CONSTRING");
 
 		public readonly string ConfigDir;
-		public readonly List<string> Dialogs = new List<string>();
-		public readonly Dictionary<string, Func<Form, DialogResult>> Answers = new Dictionary<string, Func<Form, DialogResult>>();
 		public OnTimeVSNetControl Control;
 		public IVsWindowPane Pane;
 		public Form Form;
 
-		private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer();
-		private readonly HashSet<Form> _answered = new HashSet<Form>();
+		private readonly ModalDriver _driver = new ModalDriver();
 		private readonly object _slot = AppDomain.CurrentDomain.GetData("AppSettings");
 		private readonly IPrincipal _principal = Thread.CurrentPrincipal;
 		private readonly string _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -48,12 +45,20 @@ namespace Telrino.Tests.OnTimeVSNet
 				settings.ConString = conString;
 				settings.Serialize(SettingsPath);
 			}
-			_timer.Interval = 50;
-			_timer.Tick += delegate { AnswerDialogs(); };
-			_timer.Start();
+			_driver.Otherwise = ModalDriver.Answer(DialogResult.Cancel);
 		}
 
 		public string SettingsPath { get { return Path.Combine(Path.Combine(ConfigDir, "Telrino"), "OnTime.config"); } }
+
+		/// <summary>
+		/// The answers to the dialogs by their type names; any other dialog gets Cancel.
+		/// </summary>
+		public Dictionary<string, Action<Form>> Answers { get { return _driver.Answers; } }
+
+		/// <summary>
+		/// The type names of the dialogs seen.
+		/// </summary>
+		public List<string> Dialogs { get { return _driver.Seen.ConvertAll(seen => seen.Remove(seen.IndexOf(':'))); } }
 
 		/// <summary>
 		/// Does Visual Studio's part: the control, its site, its pane window inside a shown form.
@@ -81,20 +86,11 @@ namespace Telrino.Tests.OnTimeVSNet
 			}
 		}
 
-		public T Field<T>(string name)
-		{
-			return (T)typeof(OnTimeVSNetControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Control);
-		}
+		public T Field<T>(string name) => Private.Field<T>(Control, name);
 
-		public void SetField(string name, object value)
-		{
-			typeof(OnTimeVSNetControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Control, value);
-		}
+		public void SetField(string name, object value) => Private.SetField(Control, name, value);
 
-		public object Call(string method, params object[] args)
-		{
-			return typeof(OnTimeVSNetControl).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Control, args);
-		}
+		public object Call(string method, params object[] args) => Private.Call(Control, method, args);
 
 		/// <summary>
 		/// Runs the message loop for a while, so Invoke calls of the worker threads get through.
@@ -107,44 +103,6 @@ namespace Telrino.Tests.OnTimeVSNet
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
-		}
-
-		/// <summary>
-		/// Each open modal dialog is noted and answered once: by its handler, else with Cancel.
-		/// A handler that returns None answers later itself (see Later).
-		/// </summary>
-		private void AnswerDialogs()
-		{
-			List<Form> open = new List<Form>();
-			foreach (Form f in Application.OpenForms)
-			{
-				open.Add(f);
-			}
-			foreach (Form f in open)
-			{
-				if (!f.Modal || !f.Visible || _answered.Contains(f))
-				{
-					continue;
-				}
-				_answered.Add(f);
-				string name = f.GetType().Name;
-				Dialogs.Add(name);
-				Func<Form, DialogResult> answer;
-				DialogResult result = Answers.TryGetValue(name, out answer) ? answer(f) : DialogResult.Cancel;
-				if (result != DialogResult.None)
-				{
-					f.DialogResult = result;
-				}
-			}
-		}
-
-		/// <summary>
-		/// An answer run from the dialog's own message loop, so dialogs it opens get answered too.
-		/// </summary>
-		public static DialogResult Later(Form f, Func<DialogResult> answer)
-		{
-			f.BeginInvoke(new MethodInvoker(delegate { f.DialogResult = answer(); }));
-			return DialogResult.None;
 		}
 
 		private static void Assert(bool ok, string what)
@@ -163,8 +121,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			}
 			finally
 			{
-				_timer.Stop();
-				_timer.Dispose();
+				_driver.Dispose();
 				if (Form != null)
 				{
 					Form.Dispose();

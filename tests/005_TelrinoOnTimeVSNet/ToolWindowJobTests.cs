@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using TD.SandBar;
@@ -8,6 +7,7 @@ using Telrino.OnTime.DataLayer;
 using Telrino.OnTime.Settings;
 using Telrino.OnTimeConfiguration;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.OnTimeVSNet
 {
@@ -59,10 +59,10 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				host.Answers["DatabaseConnectionForm"] = delegate(Form f)
 				{
-					typeof(DatabaseConnectionForm).GetMethod("ShowConnectionString", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { PaneHost.TestConString });
-					return ((DatabaseConnectionForm)f).SaveConnection() ? DialogResult.OK : DialogResult.Cancel;
+					Call(f, "ShowConnectionString", PaneHost.TestConString);
+					f.DialogResult = ((DatabaseConnectionForm)f).SaveConnection() ? DialogResult.OK : DialogResult.Cancel;
 				};
-				host.Answers["LoginForm"] = delegate(Form f) { return SignInAdmin(f) ? DialogResult.OK : DialogResult.Cancel; };
+				host.Answers["LoginForm"] = delegate(Form f) { f.DialogResult = SignInAdmin(f) ? DialogResult.OK : DialogResult.Cancel; };
 
 				host.Open();
 
@@ -88,9 +88,9 @@ namespace Telrino.Tests.OnTimeVSNet
 				host.Answers["DatabaseConnectionForm"] = delegate(Form f)
 				{
 					title = f.Text;
-					typeof(DatabaseConnectionForm).GetMethod("ShowConnectionString", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { PaneHost.TestConString });
+					Call(f, "ShowConnectionString", PaneHost.TestConString);
 					// it asks whether to add a user for this Windows login: the answer is no
-					return PaneHost.Later(f, delegate { return ((DatabaseConnectionForm)f).SaveConnection() ? DialogResult.OK : DialogResult.Cancel; });
+					f.DialogResult = ((DatabaseConnectionForm)f).SaveConnection() ? DialogResult.OK : DialogResult.Cancel;
 				};
 
 				TD.SandBar.ToolBar toolBar = host.Field<TD.SandBar.ToolBar>("toolBar");

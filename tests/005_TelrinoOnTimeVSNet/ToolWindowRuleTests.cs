@@ -11,6 +11,7 @@ using Telrino.OnTime.Settings;
 using Telrino.OnTimeWinControls;
 using Telrino.WinControls;
 using Xunit;
+using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.OnTimeVSNet
 {
@@ -272,8 +273,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				foreach (ToolbarItemBase item in new ToolbarItemBase[] { on, off, label, menu })
 				{
 					Rectangle r = item.ButtonBounds;
-					typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-						.Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, r.X + 2, r.Y + 2, 0) });
+					Call(bar, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, r.X + 2, r.Y + 2, 0));
 					if (item == on)
 					{
 						Assert.Same(on, clicked);

@@ -54,7 +54,7 @@ namespace Telrino.Tests.WebConfig {
 		}
 
 		private T Control<T>( string name ) {
-			return ModalDriver.Field<T>( _form, name );
+			return Private.Field<T>( _form, name );
 		}
 
 		private void Click( string button ) {
@@ -82,12 +82,12 @@ namespace Telrino.Tests.WebConfig {
 		private static Action<Form> FillConnection( string conString ) {
 			return delegate( Form form ) {
 				Npgsql.NpgsqlConnectionStringBuilder b = new Npgsql.NpgsqlConnectionStringBuilder( conString );
-				ModalDriver.Field<TextBox>( form, "serverTextBox" ).Text = b.Host;
-				ModalDriver.Field<TextBox>( form, "portTextBox" ).Text = b.Port.ToString();
-				ModalDriver.Field<TextBox>( form, "databaseTextBox" ).Text = b.Database;
-				ModalDriver.Field<TextBox>( form, "userTextBox" ).Text = b.Username;
-				ModalDriver.Field<TextBox>( form, "passwordTextBox" ).Text = b.Password;
-				ModalDriver.Field<Button>( form, "okButton" ).PerformClick();
+				Private.Field<TextBox>( form, "serverTextBox" ).Text = b.Host;
+				Private.Field<TextBox>( form, "portTextBox" ).Text = b.Port.ToString();
+				Private.Field<TextBox>( form, "databaseTextBox" ).Text = b.Database;
+				Private.Field<TextBox>( form, "userTextBox" ).Text = b.Username;
+				Private.Field<TextBox>( form, "passwordTextBox" ).Text = b.Password;
+				Private.Click( form, "okButton" );
 			};
 		}
 
@@ -185,8 +185,8 @@ namespace Telrino.Tests.WebConfig {
 				Load( WebSite() );
 				using( ModalDriver driver = new ModalDriver( FillConnection( conString ), delegate( Form wizard ) {
 					Assert.IsType<UpgradeDbWizard>( wizard );
-					Assert.Contains( "version 0", ModalDriver.Field<Label>( wizard, "messageLabel" ).Text );
-					ModalDriver.Field<Button>( wizard, "upgradeButton" ).PerformClick();
+					Assert.Contains( "version 0", Private.Field<Label>( wizard, "messageLabel" ).Text );
+					Private.Click( wizard, "upgradeButton" );
 				} ) ) {
 					Click( "manageDatabaseButton" );
 					Assert.Equal( 0, driver.Pending );
@@ -223,8 +223,8 @@ namespace Telrino.Tests.WebConfig {
 			Start( "" );
 			Load( _dir );
 			using( ModalDriver driver = new ModalDriver( delegate( Form form ) {
-				ModalDriver.Field<TextBox>( form, "keyTextBox" ).Text = "AAAA-BBBB-CCCC-DDDD";
-				ModalDriver.Field<Button>( form, "activateButton" ).PerformClick();
+				Private.Field<TextBox>( form, "keyTextBox" ).Text = "AAAA-BBBB-CCCC-DDDD";
+				Private.Click( form, "activateButton" );
 			}, ModalDriver.Answer( DialogResult.OK ), ModalDriver.Answer( DialogResult.Cancel ) ) ) {
 				Click( "activateButton" );
 				Assert.Equal( new[] { "This key does not activate OnTimeWeb." }, driver.Messages );
@@ -252,7 +252,7 @@ namespace Telrino.Tests.WebConfig {
 		public void ExitAsksOnlyWhenTheCheckboxChanged() {
 			Start( "" );
 			Load( WebSite() );
-			typeof(Control).GetMethod( "OnClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( Control<CheckBox>( "showLoginInfoCheckBox" ), new object[] { EventArgs.Empty } );
+			Private.Call( Control<CheckBox>( "showLoginInfoCheckBox" ), "OnClick", EventArgs.Empty );
 			using( ModalDriver driver = new ModalDriver( ModalDriver.Answer( DialogResult.No ), ModalDriver.Answer( DialogResult.Yes ) ) ) {
 				Click( "exitButton" );
 				Assert.True( _form.Visible );

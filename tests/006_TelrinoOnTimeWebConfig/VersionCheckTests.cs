@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using Telrino.OnTime.DataLayer;
 using Telrino.OnTimeConfiguration;
@@ -26,8 +25,7 @@ namespace Telrino.Tests.WebConfig {
 		/// </summary>
 		private bool Verify( string conString, ModalDriver driver ) {
 			using( driver ) {
-				bool result = (bool)typeof(mainForm).GetMethod( "VerifyDatabaseVersion", BindingFlags.Instance | BindingFlags.NonPublic )
-					.Invoke( _form, new object[] { new OnTimeDatabase( conString ) } );
+				bool result = (bool)Private.Call( _form, "VerifyDatabaseVersion", new OnTimeDatabase( conString ) );
 				Assert.Equal( 0, driver.Pending );
 				return result;
 			}

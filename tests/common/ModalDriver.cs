@@ -6,8 +6,9 @@ using System.Windows.Forms;
 namespace Telrino.Tests.Common {
 	/// <summary>
 	/// Answers modal dialogs (ShowDialog, MessageBox) while a test's code waits in them: a
-	/// WinForms timer on the test's thread hands each newly topmost modal form to the next step.
-	/// Messages keeps the text of every message box seen.
+	/// WinForms timer on the test's thread hands each newly topmost modal form to the next step;
+	/// when the steps are used up, to the answer for its type name, else to Otherwise.
+	/// Seen keeps "type: caption: text" of every dialog answered, Messages the text of each message box.
 	/// </summary>
 	internal sealed class ModalDriver : IDisposable {
 
@@ -17,6 +18,9 @@ namespace Telrino.Tests.Common {
 		private int _idleTicks;
 
 		internal readonly List<string> Messages = new List<string>();
+		internal readonly List<string> Seen = new List<string>();
+		internal readonly Dictionary<string, Action<Form>> Answers = new Dictionary<string, Action<Form>>();
+		internal Action<Form> Otherwise;
 
 		internal ModalDriver( params Action<Form>[] steps ) {
 			_steps = new Queue<Action<Form>>( steps );
@@ -36,11 +40,18 @@ namespace Telrino.Tests.Common {
 					top = form;
 				}
 			}
-			if( top != null && top != _handled && _steps.Count == 0 && ++_idleTicks > 100 ) {
-				// A dialog no step expects: closed after 5 s, so the test fails instead of hanging.
-				top.DialogResult = DialogResult.Cancel;
+			if( top == null || top == _handled ) {
+				return;
 			}
-			if( top == null || top == _handled || _steps.Count == 0 ) {
+			Action<Form> step;
+			if( _steps.Count > 0 ) {
+				step = _steps.Dequeue();
+			}
+			else if( !Answers.TryGetValue( top.GetType().Name, out step ) && ( step = Otherwise ) == null ) {
+				if( ++_idleTicks > 100 ) {
+					// A dialog nothing expects: closed after 5 s, so the test fails instead of hanging.
+					top.DialogResult = DialogResult.Cancel;
+				}
 				return;
 			}
 			_handled = top;
@@ -48,8 +59,9 @@ namespace Telrino.Tests.Common {
 			if( text != null ) {
 				Messages.Add( (string)text.GetValue( top ) );
 			}
+			Seen.Add( top.GetType().Name + ": " + top.Text + ": " + ( text == null ? "" : text.GetValue( top ) ) );
 			// Run after this tick returns, so a dialog the step opens gets ticks of its own.
-			top.BeginInvoke( _steps.Dequeue(), top );
+			top.BeginInvoke( step, top );
 		}
 
 		/// <summary>
@@ -57,13 +69,6 @@ namespace Telrino.Tests.Common {
 		/// </summary>
 		internal static Action<Form> Answer( DialogResult result ) {
 			return delegate( Form form ) { form.DialogResult = result; };
-		}
-
-		/// <summary>
-		/// A private field of a form, e.g. one of its controls.
-		/// </summary>
-		internal static T Field<T>( object target, string name ) {
-			return (T)target.GetType().GetField( name, BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( target );
 		}
 
 		public void Dispose() {
