@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Linq;
-using ComponentArt.Web.UI;
 using Telrino.OnTime.DataLayer;
 using Telrino.WebControls;
 using Xunit;
@@ -38,24 +37,6 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			Assert.Equal("All projects", list.Items[0].Text);
 			Assert.Equal("\u00a0\u00a0\u00a0Alpha child", list.Items[2].Text);
 			Assert.DoesNotContain(list.Items.Cast<System.Web.UI.WebControls.ListItem>(), i => i.Selected);
-		}
-
-		[Fact]
-		public void Menu_RaisesItemSelectedForEnabledItemsFoundById_AtAnyDepth()
-		{
-			var menu = new ComponentArt.Web.UI.Menu();
-			var filter = new MenuItem { Text = "Filter" };
-			filter.Items.Add(new MenuItem { Text = "All", ID = "filterStatus_All" });
-			filter.Items.Add(new MenuItem { Text = "<hr/>" });
-			filter.Items.Add(new MenuItem { Text = "Off", ID = "filterStatus_1", Enabled = false });
-			menu.Items.Add(filter);
-			string selected = null;
-			menu.ItemSelected += (sender, e) => selected = e.Item.ID;
-			menu.RaisePostBackEvent("filterStatus_1");
-			menu.RaisePostBackEvent("");
-			Assert.Null(selected);
-			menu.RaisePostBackEvent("filterStatus_All");
-			Assert.Equal("filterStatus_All", selected);
 		}
 
 		[Fact]

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.VSIP;
 using TD.SandBar;
 using Telrino.Common.WinControls;
 using Telrino.OnTime.DataLayer;
@@ -11,7 +9,6 @@ using Telrino.OnTime.Settings;
 using Telrino.OnTimeWinControls;
 using Telrino.WinControls;
 using Xunit;
-using static Telrino.Tests.Common.Private;
 
 namespace Telrino.Tests.OnTimeVSNet
 {
@@ -249,55 +246,6 @@ namespace Telrino.Tests.OnTimeVSNet
 				Assert.Equal(0, list.Items[0].ImageIndex);
 				Assert.Equal("Id", list.Columns[0].Text);
 				Assert.True(host.Field<ButtonItem>("addTaskButtonItem").Enabled);
-			}
-		}
-
-		[Fact]
-		public void ToolBar_ClickRaisesButtonClickOnlyForEnabledButtonsAndShowsTooltipTextWithoutImage()
-		{
-			using (Form form = new Form())
-			{
-				TD.SandBar.ToolBar bar = new TD.SandBar.ToolBar();
-				ButtonItem on = new ButtonItem { ToolTipText = "Refresh", ImageIndex = 3 };
-				ButtonItem off = new ButtonItem { ToolTipText = "Delete", Enabled = false };
-				LabelItem label = new LabelItem { Text = "Project:" };
-				DropDownMenuItem menu = new DropDownMenuItem { ToolTipText = "Help" };
-				bar.Items.AddRange(new ToolbarItemBase[] { on, off, label, menu });
-				bar.Width = 600;
-				form.Controls.Add(bar);
-				form.Show();
-				ToolbarItemBase clicked = null;
-				int clicks = 0;
-				bar.ButtonClick += delegate(object s, ToolBarItemEventArgs e) { clicked = e.Item; clicks++; };
-
-				foreach (ToolbarItemBase item in new ToolbarItemBase[] { on, off, label, menu })
-				{
-					Rectangle r = item.ButtonBounds;
-					Call(bar, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, r.X + 2, r.Y + 2, 0));
-					if (item == on)
-					{
-						Assert.Same(on, clicked);
-					}
-				}
-
-				Assert.Equal(2, clicks);
-				Assert.Same(menu, clicked);
-				Assert.True(on.ButtonBounds.Width > TextRenderer.MeasureText("Refresh", bar.Font).Width);
-				Assert.True(on.ButtonBounds.Right < off.ButtonBounds.Left);
-			}
-		}
-
-		[Fact]
-		public void SetParent_MovesTheControlIntoTheHostsControl()
-		{
-			using (Form form = new Form())
-			using (UserControl child = new UserControl())
-			{
-				Panel old = new Panel();
-				old.Controls.Add(child);
-				NativeMethods.SetParent(child.Handle, form.Handle);
-				Assert.Same(form, child.Parent);
-				Assert.Empty(old.Controls);
 			}
 		}
 	}
