@@ -231,7 +231,7 @@ namespace ComponentArt.Web.UI
 			}
 			else if (item.ID != null && item.ID != "" && item.PostsBack(_autoPostBackOnSelect))
 			{
-				writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, item.ID));
+				writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, item.ID, true));
 				writer.RenderBeginTag(HtmlTextWriterTag.A);
 			}
 			else
