@@ -71,8 +71,6 @@ namespace TD.SandBar
       _parentItem = parentItem;
     }
 
-    public ToolbarItemBase this[int index] { get { return (ToolbarItemBase)List[index]; } }
-
     public int Add(ToolbarItemBase item) { return List.Add(item); }
 
     public void AddRange(ToolbarItemBase[] items)
@@ -82,8 +80,6 @@ namespace TD.SandBar
         List.Add(item);
       }
     }
-
-    public bool Contains(ToolbarItemBase item) { return List.Contains(item); }
 
     protected override void OnInsertComplete(int index, object value)
     {
