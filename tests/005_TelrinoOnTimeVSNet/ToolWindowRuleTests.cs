@@ -97,7 +97,8 @@ namespace Telrino.Tests.OnTimeVSNet
 		public void DataTreeView_StateKeepsCollapsedNodesAndLeavesNewOnesExpanded()
 		{
 			DataTreeView tree = new DataTreeView();
-			tree.DataTableSource = ProjectTable();
+			DataTable projects = ProjectTable();
+			tree.DataTableSource = projects;
 			tree.ShowRootParent = true;
 			tree.DataParentField = "ParentId";
 			tree.DataTagField = "ProjectId";
@@ -107,8 +108,8 @@ namespace Telrino.Tests.OnTimeVSNet
 			tree.Nodes[0].Nodes[0].Collapse(true);
 			string state = tree.GetTreeState();
 
-			tree.DataTableSource.Rows.Add(3, 2, "Epsilon");
-			tree.DataTableSource.Rows.Add(5, 3, "Zeta");
+			projects.Rows.Add(3, 2, "Epsilon");
+			projects.Rows.Add(5, 3, "Zeta");
 			tree.RefreshDataTree();
 			tree.ExpandAll();
 			tree.SetTreeState(state);

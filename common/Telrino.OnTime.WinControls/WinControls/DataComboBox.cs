@@ -29,9 +29,9 @@ namespace Telrino.WinControls
     {
     }
 
-    public DataTable DataTableSource { get { return _dataTableSource; } set { _dataTableSource = value; } }
-    public string DataTextField { get { return _dataTextField; } set { _dataTextField = value; } }
-    public string DataIdField { get { return _dataIdField; } set { _dataIdField = value; } }
+    public DataTable DataTableSource { set { _dataTableSource = value; } }
+    public string DataTextField { set { _dataTextField = value; } }
+    public string DataIdField { set { _dataIdField = value; } }
 
     /// <summary>
     /// Refills the list from DataTableSource, in table order.

@@ -24,12 +24,12 @@ namespace Telrino.WinControls
     {
     }
 
-    public DataTable DataTableSource { get { return _dataTableSource; } set { _dataTableSource = value; } }
-    public bool ShowRootParent { get { return _showRootParent; } set { _showRootParent = value; } }
-    public string RootNodeText { get { return _rootNodeText; } set { _rootNodeText = value; } }
-    public string DataParentField { get { return _dataParentField; } set { _dataParentField = value; } }
-    public string DataTagField { get { return _dataTagField; } set { _dataTagField = value; } }
-    public string DataTextField { get { return _dataTextField; } set { _dataTextField = value; } }
+    public DataTable DataTableSource { set { _dataTableSource = value; } }
+    public bool ShowRootParent { set { _showRootParent = value; } }
+    public string RootNodeText { set { _rootNodeText = value; } }
+    public string DataParentField { set { _dataParentField = value; } }
+    public string DataTagField { set { _dataTagField = value; } }
+    public string DataTextField { set { _dataTextField = value; } }
 
     /// <summary>
     /// Rebuilds all nodes from DataTableSource.
