@@ -1,7 +1,6 @@
 namespace Telrino.WebControls
 {
 	using System;
-	using System.Collections;
 	using System.Data;
 	using System.Web.UI.WebControls;
 
@@ -60,10 +59,10 @@ namespace Telrino.WebControls
 			{
 				Items.Add(new ListItem(_rootItemText, "0"));
 			}
-			AddChildren("0", 0, new Hashtable());
+			AddChildren("0", 0);
 		}
 
-		private void AddChildren(string parentId, int level, Hashtable added)
+		private void AddChildren(string parentId, int level)
 		{
 			foreach ( DataRow dr in _dataTableSource.Rows )
 			{
@@ -72,14 +71,8 @@ namespace Telrino.WebControls
 					continue;
 				}
 				string id = dr[_dataIdField].ToString();
-				// a row that is its own ancestor would loop forever
-				if ( added.ContainsKey(id) )
-				{
-					continue;
-				}
-				added[id] = true;
 				Items.Add(new ListItem(new string('\u00a0', level * 3) + dr[DataTextField].ToString(), id));
-				AddChildren(id, level + 1, added);
+				AddChildren(id, level + 1);
 			}
 		}
 	}

@@ -87,10 +87,7 @@ namespace Telrino.WinControls
         TreeNode tn = new TreeNode(dr[_dataTextField].ToString());
         tn.Tag = id;
         nodes.Add(tn);
-        if(id != parentId)
-        {
-          AddChildren(tn.Nodes, id, children);
-        }
+        AddChildren(tn.Nodes, id, children);
       }
     }
 
