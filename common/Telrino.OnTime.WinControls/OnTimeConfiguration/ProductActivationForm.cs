@@ -61,7 +61,7 @@ namespace Telrino.OnTimeConfiguration {
 		public ValidProducts ProductToActivate {
 			set {
 				_product = value;
-				productLabel.Text = String.Format( _rm.GetString( "activation_Product" ), value );
+				productLabel.Text = String.Format( _rm.GetString( "activation_Product" ), _rm.GetString( "product_" + value ) );
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Telrino.OnTimeConfiguration {
 		/// and returns false, leaving the settings unchanged.
 		/// </summary>
 		internal bool Activate( string key ) {
-			MessageBox.Show( String.Format( _rm.GetString( "activation_Invalid" ), _product ), _rm.GetString( "activation_Title" ) );
+			MessageBox.Show( String.Format( _rm.GetString( "activation_Invalid" ), _rm.GetString( "product_" + _product ) ), _rm.GetString( "activation_Title" ) );
 			return false;
 		}
 
