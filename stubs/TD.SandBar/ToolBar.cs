@@ -344,6 +344,8 @@ namespace TD.SandBar
       ToolbarItemBase item = ItemAt(e.X, e.Y);
       if(item != null && item.Enabled && (item is ButtonItem || item is DropDownMenuItem))
       {
+        _hotItem = null;
+        Invalidate();
         PerformClick(item);
       }
     }
