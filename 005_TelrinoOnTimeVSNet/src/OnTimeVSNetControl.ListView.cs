@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Threading;
+using System.Windows.Forms;
 using Telrino.OnTime.DataLayer;
 
 namespace Telrino.OnTimeVSNet
@@ -34,7 +35,8 @@ namespace Telrino.OnTimeVSNet
       foreach(DataRow dr in rows)
       {
         bool isSelected = (int)dr["ItemId"] == _selectedItemId && (Items.ItemTypes)(int)dr["ItemType"] == _selectedItemType;
-        Invoke(new AddItemToListViewInvoker(AddItemToListView), new object[] {dr, isSelected, new string[_gridSettings.ColumnSettings.Count], threadName});
+        // The cell array is sized on the UI thread, where the column settings change.
+        Invoke(new MethodInvoker(delegate { AddItemToListView(dr, isSelected, new string[_gridSettings.ColumnSettings.Count], threadName); }));
       }
 
       Invoke(new UpdateInvoker(ItemsListViewUpdate));

@@ -47,7 +47,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			site.Get("/Default.aspx");
 			Assert.Contains("/Login.aspx", site.Url);
 			site.Get("/Registration.aspx");
-			Assert.Contains("The trial period of the OnTime customer portal has ended.", site.Html);
+			Assert.Contains("The trial period of the customer portal has ended.", site.Html);
 			site.Get("/CSS/tabStyle.css");
 			Assert.Contains(".Level1TabBreak", site.Html);
 		}
@@ -101,7 +101,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			Assert.Contains("How do I sign in?", site.Html);
 			Assert.DoesNotContain("The web server passed no Windows credentials", site.Html);
 			site.DoPostBack("learnAuthLinkButton", "");
-			Assert.Contains("You can sign in with your OnTime login ID and password", site.Html);
+			Assert.Contains("You can sign in with your login ID and password", site.Html);
 			Assert.Contains("The web server passed no Windows credentials for this request.", site.Html);
 		}
 

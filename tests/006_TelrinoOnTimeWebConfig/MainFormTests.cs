@@ -227,7 +227,7 @@ namespace Telrino.Tests.WebConfig {
 				Private.Click( form, "activateButton" );
 			}, ModalDriver.Answer( DialogResult.OK ), ModalDriver.Answer( DialogResult.Cancel ) ) ) {
 				Click( "activateButton" );
-				Assert.Equal( new[] { "This key does not activate OnTime Web." }, driver.Messages );
+				Assert.Equal( new[] { "This key does not activate Web site." }, driver.Messages );
 			}
 			Assert.Equal( before, File.ReadAllText( OnTimeConfig ) );
 		}

@@ -1,4 +1,4 @@
 <%@ Control Language="C#" AutoEventWireup="false" Inherits="Telrino.CustomerPortalAdmin.HeaderControl" %>
 <div class="Header">
-	<span class="HeaderTitle">OnTime</span> <span class="HeaderSubTitle">Customer Portal Administration</span>
+	<span class="HeaderTitle">Customer Portal</span> <span class="HeaderSubTitle">Administration</span>
 </div>
