@@ -1,17 +1,26 @@
 #!/usr/bin/env bash
 # Starts the PostgreSQL 15 cluster if needed, creates the role "ontime" (password below, may create
-# databases) and a fresh database, loads database/schema.sql into it unless --empty is given, and
-# prints its connection string (the AppSettings.ConString format).
-# Usage: bash scripts/db.sh [database name, default ontime] [--empty]
+# databases) and a fresh database, loads the schema into it and prints its connection string (the
+# AppSettings.ConString format). The schema is the current one (database/schema.sql, then
+# database/upgrade-2.sql), version 1 with --version 1 (schema.sql only), none with --empty.
+# Usage: bash scripts/db.sh [database name, default ontime] [--version 1 | --empty]
 set -eu
 cd "$(dirname "$0")/.."
 db=ontime
-empty=0
-for arg in "$@"; do
-	case "$arg" in
-		--empty) empty=1 ;;
-		*) db="$arg" ;;
+files="database/schema.sql database/upgrade-2.sql"
+while [ $# -gt 0 ]; do
+	case "$1" in
+		--empty) files="" ;;
+		--version)
+			case "${2:-}" in
+				1) files="database/schema.sql" ;;
+				2) ;;
+				*) echo "db.sh: --version takes 1 or 2" >&2; exit 2 ;;
+			esac
+			shift ;;
+		*) db="$1" ;;
 	esac
+	shift
 done
 password=ontime
 if ! pg_lsclusters -h | awk '$1 == "15" && $2 == "main" { print $4 }' | grep -q online; then
@@ -23,7 +32,7 @@ if [ -z "$(as_postgres -tAc "SELECT 1 FROM pg_roles WHERE rolname = 'ontime'")" 
 fi
 as_postgres -c "DROP DATABASE IF EXISTS \"$db\" WITH (FORCE)" >/dev/null
 as_postgres -c "CREATE DATABASE \"$db\" OWNER ontime"
-if [ "$empty" -eq 0 ]; then
-	PGPASSWORD=$password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U ontime -d "$db" -f database/schema.sql >/dev/null
-fi
+for file in $files; do
+	PGPASSWORD=$password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U ontime -d "$db" -f "$file" >/dev/null
+done
 echo "Host=127.0.0.1;Port=5432;Database=$db;Username=ontime;Password=$password"

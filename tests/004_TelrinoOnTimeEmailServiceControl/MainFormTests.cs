@@ -123,7 +123,7 @@ namespace Telrino.Tests.EmailServiceControl {
 
 					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE schemaversion SET version = version + 1" );
 					Assert.True( (bool)Call( form, "VerifyDatabaseVersion" ) );
-					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE minproductversions SET minemailserviceversion = minemailserviceversion + 1" );
+					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE minproductversions SET minemailserviceversion = @v", DataAccess.Param( "v", OnTimeConstants.CurrentEmailServiceDBVersion + 1 ) );
 					Assert.False( (bool)Call( form, "VerifyDatabaseVersion" ) );
 					Assert.StartsWith( "MessageBoxForm: Newer Database: ", driver.Seen[driver.Seen.Count - 1] );
 

@@ -10,14 +10,15 @@ namespace Telrino.Tests.Common {
 	public class DatabaseTests {
 
 		[Fact]
-		public void UpgradeFromVersionZeroCreatesTheSchemaWithTheAdministrator() {
+		public void UpgradeFromVersionZeroRunsBothStepsAndCreatesTheSchemaWithTheAdministrator() {
 			string conString = TestDatabase.Create( false );
 			try {
 				OnTimeDatabase db = new OnTimeDatabase( conString );
 				Assert.Equal( 0, db.GetDatabaseVersion() );
 				Assert.Null( db.GetMinProductVersions() );
 				db.UpgradeDatabase();
-				Assert.Equal( OnTimeConstants.CurrentDBVersion, db.GetDatabaseVersion() );
+				Assert.Equal( 2, db.GetDatabaseVersion() );
+				Assert.Equal( 7L, new DataAccess( conString ).ExecuteScalar( "SELECT COUNT(*) FROM workflowsteps" ) );
 				Assert.Equal( OnTimeConstants.CurrentWebProductVersion, db.GetMinProductVersions().MinOnTimeWebVersion );
 				User admin = new Users( conString ).GetByLoginId( "admin" );
 				Assert.Equal( Security.ComputeHash( "admin" ), admin.Password );

@@ -11,9 +11,9 @@ namespace Telrino.OnTime.DataLayer {
 		}
 
 		/// <summary>
-		/// The schema version database/schema.sql creates.
+		/// The schema version database/schema.sql and then database/upgrade-2.sql create.
 		/// </summary>
-		public const int CurrentDBVersion = 1;
+		public const int CurrentDBVersion = 2;
 
 		public const int CurrentWebDBVersion = CurrentDBVersion;
 		public const int CurrentWebProductVersion = 1;

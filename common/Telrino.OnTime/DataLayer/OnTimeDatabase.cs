@@ -13,9 +13,10 @@ namespace Telrino.OnTime.DataLayer {
 
 		/// <summary>
 		/// The upgrade steps: UpgradeScripts[n] brings version n to version n + 1. Each is a
-		/// resource of this assembly (database/schema.sql for a database without the schema).
+		/// resource of this assembly: database/schema.sql for a database without the schema,
+		/// database/upgrade-2.sql for version 1.
 		/// </summary>
-		private static readonly string[] UpgradeScripts = { "Telrino.OnTime.DataLayer.schema.sql" };
+		private static readonly string[] UpgradeScripts = { "Telrino.OnTime.DataLayer.schema.sql", "Telrino.OnTime.DataLayer.upgrade-2.sql" };
 
 		#region Constructor
 
