@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Starts the PostgreSQL 15 cluster if needed, creates the role "ontime" (password below, may create
-# databases) and a fresh database, loads the schema into it and prints its connection string (the
-# AppSettings.ConString format). The schema is the current one (database/schema.sql, then
-# database/upgrade-2.sql), version 1 with --version 1 (schema.sql only), none with --empty.
+# databases) and, when it does not exist yet, the database with the schema, and prints its connection
+# string (the AppSettings.ConString format). The schema is the current one (database/schema.sql, then
+# database/upgrade-2.sql), version 1 with --version 1 (schema.sql only), none with --empty. A database
+# that exists already is left as it is (its data and schema version are kept).
 # Usage: bash scripts/db.sh [database name, default ontime] [--version 1 | --empty]
 set -eu
 cd "$(dirname "$0")/.."
@@ -30,9 +31,12 @@ as_postgres() { PGOPTIONS="-c client_min_messages=warning" runuser -u postgres -
 if [ -z "$(as_postgres -tAc "SELECT 1 FROM pg_roles WHERE rolname = 'ontime'")" ]; then
 	as_postgres -c "CREATE ROLE ontime LOGIN CREATEDB PASSWORD '$password'"
 fi
-as_postgres -c "DROP DATABASE IF EXISTS \"$db\" WITH (FORCE)" >/dev/null
-as_postgres -c "CREATE DATABASE \"$db\" OWNER ontime"
-for file in $files; do
-	PGPASSWORD=$password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U ontime -d "$db" -f "$file" >/dev/null
-done
+if [ -n "$(as_postgres -tAc "SELECT 1 FROM pg_database WHERE datname = '$db'")" ]; then
+	echo "db.sh: database $db exists already; left as it is" >&2
+else
+	as_postgres -c "CREATE DATABASE \"$db\" OWNER ontime"
+	for file in $files; do
+		PGPASSWORD=$password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U ontime -d "$db" -f "$file" >/dev/null
+	done
+fi
 echo "Host=127.0.0.1;Port=5432;Database=$db;Username=ontime;Password=$password"

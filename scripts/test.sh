@@ -19,9 +19,10 @@ if [ -z "${DISPLAY:-}" ]; then
 	export DISPLAY=:97
 	sleep 1
 fi
-# A fresh database with the schema for this run (its own name, so parallel runs don't meet);
-# the tests find its connection string in ONTIME_TEST_CONSTRING.
-test_db="ontime_test_$$"
+# A fresh database with the schema for this run (a name of its own, from the process id and the time, so
+# parallel runs don't meet and db.sh never hands over a database left by an earlier run); the tests find
+# its connection string in ONTIME_TEST_CONSTRING.
+test_db="ontime_test_$$_$(date +%s)"
 if ! ONTIME_TEST_CONSTRING=$(bash scripts/db.sh "$test_db"); then
 	echo "0 passed, 1 failed"
 	exit 1
