@@ -93,6 +93,29 @@ namespace Telrino.Tests.EmailServiceControl {
 		}
 
 		[Fact]
+		public void Start_AgainstAVersion1Database_SignsIn_ThenTheWizardUpgradesItToVersion2() {
+			string conString = TestDatabase.CreateVersion1();
+			try {
+				Assert.Equal( 1, new OnTimeDatabase( conString ).GetDatabaseVersion() );
+				_upgrade = true;
+				using( ModalDriver driver = Dialogs( Answer ) )
+				using( MainForm form = Start( conString ) ) {
+					Assert.StartsWith( "LoginForm", driver.Seen[0] );
+					Assert.StartsWith( "UpgradeDbWizard", driver.Seen[1] );
+					Assert.Equal( new Users( conString ).GetByLoginId( "admin" ).UserId.ToString(), Thread.CurrentPrincipal.Identity.Name );
+					Assert.Equal( 2, new OnTimeDatabase( conString ).GetDatabaseVersion() );
+				}
+			}
+			finally {
+				// MainForm pointed the shared settings and the exception log at this database.
+				UseTestDatabase();
+				Telrino.Common.ExceptionManagement.ExceptionPublisher.ConnectionString = ConString;
+				NpgsqlConnection.ClearAllPools();
+				TestDatabase.Drop( conString );
+			}
+		}
+
+		[Fact]
 		public void SignIn_OfAUserWhoIsNotAnAdministrator_IsRefused() {
 			new DataAccess( ConString ).ExecuteNonQuery( "INSERT INTO users (loginid, password) VALUES ('clerk004', @pw) ON CONFLICT DO NOTHING", DataAccess.Param( "pw", Security.ComputeHash( "pw" ) ) );
 			using( ModalDriver driver = Dialogs( Answer ) )
@@ -105,7 +128,7 @@ namespace Telrino.Tests.EmailServiceControl {
 		}
 
 		[Fact]
-		public void VersionCheck_OlderNeedsTheWizardsYes_NewerItsMinimumVersion_UnreadableFails() {
+		public void VersionCheck_OlderFailsWithoutTheWizardsYes_NewerNeedsItsMinimumVersion_UnreadableFails() {
 			string name = "ontime_test_004_" + Process.GetCurrentProcess().Id;
 			NpgsqlConnectionStringBuilder builder = new NpgsqlConnectionStringBuilder( ConString );
 			builder.Database = name;
@@ -117,9 +140,7 @@ namespace Telrino.Tests.EmailServiceControl {
 					settings.ConString = builder.ConnectionString;
 					Assert.False( (bool)Call( form, "VerifyDatabaseVersion" ) );
 					Assert.StartsWith( "UpgradeDbWizard", driver.Seen[driver.Seen.Count - 1] );
-					_upgrade = true;
-					Assert.True( (bool)Call( form, "VerifyDatabaseVersion" ) );
-					Assert.Equal( OnTimeConstants.CurrentEmailServiceDBVersion, new OnTimeDatabase( settings.ConString ).GetDatabaseVersion() );
+					new OnTimeDatabase( settings.ConString ).UpgradeDatabase();
 
 					new DataAccess( settings.ConString ).ExecuteNonQuery( "UPDATE schemaversion SET version = version + 1" );
 					Assert.True( (bool)Call( form, "VerifyDatabaseVersion" ) );

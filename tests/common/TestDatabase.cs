@@ -35,6 +35,19 @@ namespace Telrino.Tests.Common {
 			return conString;
 		}
 
+		/// <summary>
+		/// A new database at schema version 1: empty, then the first upgrade step (database/schema.sql,
+		/// as embedded in Telrino.OnTime) only. Drop removes it.
+		/// </summary>
+		internal static string CreateVersion1() {
+			string conString = Create( false );
+			using( System.IO.Stream stream = typeof(OnTimeDatabase).Assembly.GetManifestResourceStream( "Telrino.OnTime.DataLayer.schema.sql" ) )
+			using( System.IO.StreamReader reader = new System.IO.StreamReader( stream ) ) {
+				new DataAccess( conString ).ExecuteNonQuery( reader.ReadToEnd() );
+			}
+			return conString;
+		}
+
 		internal static void Drop( string conString ) {
 			string name = new Npgsql.NpgsqlConnectionStringBuilder( conString ).Database;
 			new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
