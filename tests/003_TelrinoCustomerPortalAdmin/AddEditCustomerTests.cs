@@ -18,6 +18,8 @@ namespace Telrino.Tests.CustomerPortalAdmin
 	/// </summary>
 	public class AddEditCustomerTests
 	{
+		public AddEditCustomerTests() => PortalDb.UseTestDatabase();
+
 		/// <summary>Clicks Add (id 0) or Update; returns the page and where it redirected to (null when it stayed).</summary>
 		private static AddEditCustomer Save(int contactId, string company, string email, string password, out string redirect)
 		{

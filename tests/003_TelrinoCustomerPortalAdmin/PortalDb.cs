@@ -1,6 +1,7 @@
 using System;
 using Telrino.Common.Utilities;
 using Telrino.OnTime.DataLayer;
+using Telrino.OnTime.Settings;
 
 namespace Telrino.Tests.CustomerPortalAdmin
 {
@@ -9,13 +10,14 @@ namespace Telrino.Tests.CustomerPortalAdmin
 	/// </summary>
 	public static class PortalDb
 	{
-		public static readonly DataAccess Db;
+		public static readonly string ConString = Environment.GetEnvironmentVariable("ONTIME_TEST_CONSTRING");
+		public static readonly DataAccess Db = new DataAccess(ConString);
 		private static int _counter;
 
-		static PortalDb()
+		/// <summary>Points the data classes built without a connection string at the test database, as the site's settings do.</summary>
+		public static void UseTestDatabase()
 		{
-			DataAccess.DefaultConnectionString = Environment.GetEnvironmentVariable("ONTIME_TEST_CONSTRING");
-			Db = new DataAccess(DataAccess.DefaultConnectionString);
+			AppDomain.CurrentDomain.SetData("AppSettings", new AppSettings { ConString = ConString });
 		}
 
 		public static string Unique(string prefix) => prefix + DateTime.Now.Ticks + "_" + (++_counter);
@@ -24,7 +26,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 		public static string AddUser(bool isAdmin, bool isActive, params SecuredFeatures[] features)
 		{
 			var user = new User { LoginId = Unique("user"), FirstName = "Test", LastName = "User", Password = Security.ComputeHash("pw"), IsAdmin = isAdmin, IsActive = isActive };
-			new Users(DataAccess.DefaultConnectionString).AddUser(user);
+			new Users(ConString).AddUser(user);
 			foreach (SecuredFeatures feature in features)
 				Db.ExecuteNonQuery("INSERT INTO userpermissions (userid, feature) VALUES (@u, @f)", DataAccess.Param("u", user.UserId), DataAccess.Param("f", (int)feature));
 			return user.LoginId;

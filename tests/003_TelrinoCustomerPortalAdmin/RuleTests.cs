@@ -14,6 +14,8 @@ namespace Telrino.Tests.CustomerPortalAdmin
 	/// </summary>
 	public class RuleTests
 	{
+		public RuleTests() => PortalDb.UseTestDatabase();
+
 		[Fact]
 		public void HierarchyDropDown_ListsChildrenIndentedUnderTheirParent_AfterTheRootItemZero()
 		{
@@ -108,7 +110,7 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			projects.AddProject(child);
 			var other = new Project { Name = top.Name + "Other" };
 			projects.AddProject(other);
-			var user = new Users(DataAccess.DefaultConnectionString).GetByLoginId(PortalDb.AddUser(false, true));
+			var user = new Users(PortalDb.ConString).GetByLoginId(PortalDb.AddUser(false, true));
 			PortalDb.Db.ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
 				DataAccess.Param("u", user.UserId), DataAccess.Param("p", child.ProjectId), DataAccess.Param("f", (int)SecuredProjectFeatures.ViewFeatures));
 			DataTable visible = projects.GetVisibleProjects(user.Permissions).Tables[0];

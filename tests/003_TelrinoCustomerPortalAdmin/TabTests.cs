@@ -13,6 +13,8 @@ namespace Telrino.Tests.CustomerPortalAdmin
 	/// </summary>
 	public class TabTests
 	{
+		public TabTests() => PortalDb.UseTestDatabase();
+
 		private static SiteClient SignedIn(out string login, params SecuredFeatures[] features)
 		{
 			login = PortalDb.AddUser(features.Length == 0, true, features.Concat(new[] { SecuredFeatures.CustomerPortalAccess }).ToArray());
@@ -55,13 +57,13 @@ namespace Telrino.Tests.CustomerPortalAdmin
 			Assert.Contains(company + "R</td>", site.Html);
 			Assert.DoesNotContain(company + "N</td>", site.Html);
 			Assert.Matches("check2.gif[^<]*/>Rejected", site.Html);
-			var settings = new Users(DataAccess.DefaultConnectionString).GetByLoginId(login).Settings.CustomerPortalAdminSettings;
+			var settings = new Users(PortalDb.ConString).GetByLoginId(login).Settings.CustomerPortalAdminSettings;
 			Assert.True(settings.CustomersFilterUseStatus);
 			Assert.Equal((int)CustomerContactStatus.Rejected, settings.CustomersFilterStatus);
 
 			site.DoPostBack(MenuTarget(site.Html), "filterStatus_All");
 			Assert.Contains(company + "N</td>", site.Html);
-			Assert.False(new Users(DataAccess.DefaultConnectionString).GetByLoginId(login).Settings.CustomerPortalAdminSettings.CustomersFilterUseStatus);
+			Assert.False(new Users(PortalDb.ConString).GetByLoginId(login).Settings.CustomerPortalAdminSettings.CustomersFilterUseStatus);
 		}
 
 		[Fact]

@@ -53,7 +53,7 @@ namespace Telrino.Tests.EmailServiceControl {
 		[Fact]
 		public void GetAllDataSet_GivesTheColumnsTheListCastsTo_NeverNull() {
 			SaveAccount( "types.test", 3, true );
-			DataTable table = new MailAccounts( ConString ).GetAllDataSet().Tables[0];
+			DataTable table = new MailAccounts().GetAllDataSet().Tables[0];
 			Assert.Equal( typeof(int), table.Columns["AccountId"].DataType );
 			Assert.Equal( typeof(int), table.Columns["TimerInterval"].DataType );
 			Assert.Equal( typeof(DateTime), table.Columns["LastCheckedDateTime"].DataType );
@@ -81,8 +81,8 @@ namespace Telrino.Tests.EmailServiceControl {
 				Click( form, "okButton" );
 				Assert.Equal( DialogResult.OK, form.DialogResult );
 			}
-			DataRow[] rows = new MailAccounts( ConString ).GetAllDataSet().Tables[0].Select( "Server = '" + server + "'" );
-			MailAccount saved = new MailAccounts( ConString ).GetByAccountId( (int)Assert.Single( rows )["AccountId"] );
+			DataRow[] rows = new MailAccounts().GetAllDataSet().Tables[0].Select( "Server = '" + server + "'" );
+			MailAccount saved = new MailAccounts().GetByAccountId( (int)Assert.Single( rows )["AccountId"] );
 			Assert.Equal( new object[] { 995, "carol", "pw", 10, false, OnTimeConstants.MinValidDate },
 				new object[] { saved.Port, saved.UserName, saved.Password, saved.TimerInterval, saved.IsActive, saved.LastCheckedDateTime } );
 		}
@@ -99,7 +99,7 @@ namespace Telrino.Tests.EmailServiceControl {
 				Click( form, "okButton" );
 				Assert.Equal( DialogResult.OK, form.DialogResult );
 			}
-			MailAccount saved = new MailAccounts( ConString ).GetByAccountId( id );
+			MailAccount saved = new MailAccounts().GetByAccountId( id );
 			Assert.Equal( "edited.test", saved.Server );
 			Assert.Equal( "bob", saved.UserName );
 		}
@@ -115,7 +115,7 @@ namespace Telrino.Tests.EmailServiceControl {
 				Assert.Contains( "Delete the mail account with the id " + id + "?", Assert.Single( driver.Seen ) );
 				Assert.Null( Item( form, id ) );
 			}
-			Assert.Null( new MailAccounts( ConString ).GetByAccountId( id ) );
+			Assert.Null( new MailAccounts().GetByAccountId( id ) );
 		}
 
 		[Fact]
@@ -131,7 +131,7 @@ namespace Telrino.Tests.EmailServiceControl {
 				Assert.Equal( "Checking account " + id + ": bob on check.test", log[0] );
 				Assert.StartsWith( "Check of account " + id + " failed: ", log[1] );
 			}
-			Assert.True( new MailAccounts( ConString ).GetByAccountId( id ).LastCheckedDateTime >= before );
+			Assert.True( new MailAccounts().GetByAccountId( id ).LastCheckedDateTime >= before );
 		}
 	}
 }

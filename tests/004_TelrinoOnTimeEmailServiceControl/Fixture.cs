@@ -29,7 +29,7 @@ namespace Telrino.Tests.EmailServiceControl {
 			account.Password = "secret";
 			account.TimerInterval = interval;
 			account.IsActive = active;
-			new MailAccounts( ConString ).Save( account );
+			new MailAccounts().Save( account );
 			return account.AccountId;
 		}
 

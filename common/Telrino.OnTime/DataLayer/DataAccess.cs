@@ -7,7 +7,7 @@ namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// Base of the data classes: runs parameterised SQL against PostgreSQL and returns DataSets.
 	/// Classes built without a connection string take it from the AppSettings in the AppDomain
-	/// data slot "AppSettings", or else from DefaultConnectionString. PostgreSQL's
+	/// data slot "AppSettings". PostgreSQL's
 	/// permission-denied error (42501) is raised as SqlPermissionDeniedException.
 	/// </summary>
 	public class DataAccess {
@@ -38,13 +38,7 @@ namespace Telrino.OnTime.DataLayer {
 		#region Properties
 
 		/// <summary>
-		/// Used when the AppDomain holds no settings, e.g. by a service or a test.
-		/// </summary>
-		public static string DefaultConnectionString { get; set; }
-
-		/// <summary>
-		/// The given connection string, else AppSettings.ConString from the slot "AppSettings",
-		/// else DefaultConnectionString.
+		/// The given connection string, else AppSettings.ConString from the slot "AppSettings".
 		/// </summary>
 		public string ConnectionString {
 			get {
@@ -55,7 +49,7 @@ namespace Telrino.OnTime.DataLayer {
 				if( settings != null && !string.IsNullOrEmpty( settings.ConString ) ) {
 					return settings.ConString;
 				}
-				return DefaultConnectionString;
+				return null;
 			}
 		}
 

@@ -18,9 +18,6 @@ namespace Telrino.OnTime.DataLayer {
 		public MailAccounts() {
 		}
 
-		public MailAccounts( string conString ) : base( conString ) {
-		}
-
 		#endregion
 
 		#region Methods
