@@ -15,10 +15,9 @@ INSERT INTO schemaversion (version) VALUES (1);
 -- The oldest product versions that can use this database (OnTimeConstants.Current*Version).
 CREATE TABLE minproductversions (
 	minontimewebversion integer NOT NULL,
-	minemailserviceversion integer NOT NULL,
-	minvsnetversion integer NOT NULL
+	minemailserviceversion integer NOT NULL
 );
-INSERT INTO minproductversions VALUES (1, 1, 1);
+INSERT INTO minproductversions VALUES (1, 1);
 
 -- People who sign in. loginid is lower case; password is Security.ComputeHash of the password;
 -- settings is the XML of UserSettings.

@@ -18,8 +18,8 @@ namespace Telrino.OnTimeWinControls {
 		/// <summary>
 		/// Runs the checks in order, each with its own dialog, and returns true only when all pass:
 		/// the database can be reached (else DatabaseConnectionForm, titled for the Enterprise
-		/// Server when isEnterprise); its schema is current (else UpgradeDbWizard) and allows this
-		/// program's version; a user signs in (a user set up for this Windows login at once, else
+		/// Server when isEnterprise); its schema is current (else UpgradeDbWizard) and not newer;
+		/// a user signs in (a user set up for this Windows login at once, else
 		/// LoginForm), after which Thread.CurrentPrincipal is named by the user's id; and an
 		/// activation key licenses the product (else ProductActivationForm). The settings are
 		/// shared with the data classes through the AppDomain slot "AppSettings" and saved to
@@ -57,8 +57,8 @@ namespace Telrino.OnTimeWinControls {
 		}
 
 		/// <summary>
-		/// An older schema is brought up to date by the upgrade wizard. A newer one, or one that
-		/// asks for a newer version of this program, is refused with a message.
+		/// An older schema is brought up to date by the upgrade wizard. A newer one is refused
+		/// with a message.
 		/// </summary>
 		internal static bool CheckDatabaseVersion( AppSettings settings, IWin32Window owner ) {
 			OnTimeDatabase database = new OnTimeDatabase( settings.ConString );
@@ -72,9 +72,7 @@ namespace Telrino.OnTimeWinControls {
 				}
 			}
 
-			MinProductVersions versions = database.GetMinProductVersions();
-			if( database.GetDatabaseVersion() > OnTimeConstants.CurrentDBVersion ||
-				( versions != null && versions.MinVSNetVersion > OnTimeConstants.CurrentVSNetVersion ) ) {
+			if( database.GetDatabaseVersion() > OnTimeConstants.CurrentDBVersion ) {
 				MessageBox.Show( owner, DialogResources.Manager.GetString( "appCheck_DatabaseTooNew" ), DialogResources.Manager.GetString( "appCheck_Title" ) );
 				return false;
 			}

@@ -5,6 +5,5 @@ namespace Telrino.OnTime.DataLayer {
 	public class MinProductVersions {
 		public int MinOnTimeWebVersion;
 		public int MinEmailServiceVersion;
-		public int MinVSNetVersion;
 	}
 }

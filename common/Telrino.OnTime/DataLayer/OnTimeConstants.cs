@@ -19,7 +19,6 @@ namespace Telrino.OnTime.DataLayer {
 		public const int CurrentWebProductVersion = 1;
 		public const int CurrentEmailServiceDBVersion = CurrentDBVersion;
 		public const int CurrentEmailServiceVersion = 1;
-		public const int CurrentVSNetVersion = 1;
 
 		/// <summary>
 		/// Help files, in the program's folder (Utils.GetWinAppPath()).

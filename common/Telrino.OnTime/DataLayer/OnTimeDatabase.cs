@@ -63,7 +63,7 @@ namespace Telrino.OnTime.DataLayer {
 		public MinProductVersions GetMinProductVersions() {
 			DataSet ds;
 			try {
-				ds = GetDataSet( "SELECT minontimewebversion, minemailserviceversion, minvsnetversion FROM minproductversions" );
+				ds = GetDataSet( "SELECT minontimewebversion, minemailserviceversion FROM minproductversions" );
 			}
 			catch( PostgresException e ) when( e.SqlState == "42P01" ) {
 				return null;
@@ -75,7 +75,6 @@ namespace Telrino.OnTime.DataLayer {
 			MinProductVersions versions = new MinProductVersions();
 			versions.MinOnTimeWebVersion = Convert.ToInt32( row["minontimewebversion"] );
 			versions.MinEmailServiceVersion = Convert.ToInt32( row["minemailserviceversion"] );
-			versions.MinVSNetVersion = Convert.ToInt32( row["minvsnetversion"] );
 			return versions;
 		}
 
