@@ -9,50 +9,11 @@ namespace Telrino.OnTime.DataLayer
 	/// </summary>
 	public class Filter
 	{
-		private int _filterId = 0;
-		private string _name = "";
-		private FilterTypes _filterType = FilterTypes.Defect;
-		private bool _private = false;
-		private int _userId = 0;
-		private string _filterString = "";
+		private string _filterString;
 
-		public int FilterId
+		internal Filter(string filterString)
 		{
-			get { return _filterId; }
-			set { _filterId = value; }
-		}
-
-		public string Name
-		{
-			get { return _name; }
-			set { _name = value; }
-		}
-
-		public FilterTypes FilterType
-		{
-			get { return _filterType; }
-			set { _filterType = value; }
-		}
-
-		/// <summary>
-		/// A private filter is seen by its owner (UserId) only.
-		/// </summary>
-		public bool Private
-		{
-			get { return _private; }
-			set { _private = value; }
-		}
-
-		public int UserId
-		{
-			get { return _userId; }
-			set { _userId = value; }
-		}
-
-		public string FilterString
-		{
-			get { return _filterString; }
-			set { _filterString = value == null ? "" : value; }
+			_filterString = filterString;
 		}
 
 		/// <summary>
@@ -101,15 +62,7 @@ namespace Telrino.OnTime.DataLayer
 			DataSet ds = GetDataSet(SelectSql + " WHERE filterid = @id", Param("id", filterId));
 			if (ds.Tables[0].Rows.Count == 0)
 				return null;
-			DataRow dr = ds.Tables[0].Rows[0];
-			Filter filter = new Filter();
-			filter.FilterId = (int)dr["FilterId"];
-			filter.Name = dr["Name"].ToString();
-			filter.FilterType = (FilterTypes)(int)dr["FilterType"];
-			filter.Private = (bool)dr["Private"];
-			filter.UserId = (int)dr["UserId"];
-			filter.FilterString = dr["FilterString"].ToString();
-			return filter;
+			return new Filter(ds.Tables[0].Rows[0]["FilterString"].ToString());
 		}
 	}
 }

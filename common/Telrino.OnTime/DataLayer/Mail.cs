@@ -59,16 +59,6 @@ namespace Telrino.OnTime.DataLayer
 		private string _smtpServer = "localhost";
 		private int _smtpPort = 25;
 
-		public string SmtpServer
-		{
-			get { return _smtpServer; }
-		}
-
-		public int SmtpPort
-		{
-			get { return _smtpPort; }
-		}
-
 		/// <summary>
 		/// A Mail set up from the stored settings.
 		/// </summary>
