@@ -2,33 +2,28 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace Telrino.OnTime.DataLayer
-{
+namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// One field a portal list offers: whether it is chosen, its position and, for the add lists, the
 	/// value a new record gets ("0" for no list value, "True"/"False" for a check box, or text).
 	/// </summary>
-	public class FieldTemplate
-	{
+	public class FieldTemplate {
 		private int _fieldId = 0;
 		private bool _selected = false;
 		private int _displayOrder = 0;
 		private string _defaultValue = "";
 
-		public int FieldId
-		{
+		public int FieldId {
 			get { return _fieldId; }
 			set { _fieldId = value; }
 		}
 
-		public bool Selected
-		{
+		public bool Selected {
 			get { return _selected; }
 			set { _selected = value; }
 		}
 
-		public int DisplayOrder
-		{
+		public int DisplayOrder {
 			get { return _displayOrder; }
 			set { _displayOrder = value; }
 		}
@@ -36,8 +31,7 @@ namespace Telrino.OnTime.DataLayer
 		/// <summary>
 		/// Never null: "" when no default is given.
 		/// </summary>
-		public string DefaultValue
-		{
+		public string DefaultValue {
 			get { return _defaultValue; }
 			set { _defaultValue = value == null ? "" : value; }
 		}
@@ -47,8 +41,7 @@ namespace Telrino.OnTime.DataLayer
 	/// The six field lists of the portal. The view and edit lists hold the chosen fields in display
 	/// order; the add lists hold every offered field, chosen or not, with its default value.
 	/// </summary>
-	public class AccessibleFields
-	{
+	public class AccessibleFields {
 		private List<FieldTemplate> _viewDefectFields = new List<FieldTemplate>();
 		private List<FieldTemplate> _editDefectFields = new List<FieldTemplate>();
 		private List<FieldTemplate> _viewFeatureFields = new List<FieldTemplate>();
@@ -56,31 +49,26 @@ namespace Telrino.OnTime.DataLayer
 		private ArrayList _addDefectFields = new ArrayList();
 		private ArrayList _addFeatureFields = new ArrayList();
 
-		public List<FieldTemplate> ViewDefectFields
-		{
+		public List<FieldTemplate> ViewDefectFields {
 			get { return _viewDefectFields; }
 		}
 
-		public List<FieldTemplate> EditDefectFields
-		{
+		public List<FieldTemplate> EditDefectFields {
 			get { return _editDefectFields; }
 		}
 
-		public List<FieldTemplate> ViewFeatureFields
-		{
+		public List<FieldTemplate> ViewFeatureFields {
 			get { return _viewFeatureFields; }
 		}
 
-		public List<FieldTemplate> EditFeatureFields
-		{
+		public List<FieldTemplate> EditFeatureFields {
 			get { return _editFeatureFields; }
 		}
 
 		/// <summary>
 		/// An ArrayList of FieldTemplate; null is kept as an empty list.
 		/// </summary>
-		public ArrayList AddDefectFields
-		{
+		public ArrayList AddDefectFields {
 			get { return _addDefectFields; }
 			set { _addDefectFields = value == null ? new ArrayList() : value; }
 		}
@@ -88,8 +76,7 @@ namespace Telrino.OnTime.DataLayer
 		/// <summary>
 		/// An ArrayList of FieldTemplate; null is kept as an empty list.
 		/// </summary>
-		public ArrayList AddFeatureFields
-		{
+		public ArrayList AddFeatureFields {
 			get { return _addFeatureFields; }
 			set { _addFeatureFields = value == null ? new ArrayList() : value; }
 		}
@@ -97,10 +84,8 @@ namespace Telrino.OnTime.DataLayer
 		/// <summary>
 		/// The list stored under this name in customerportalfields.listname.
 		/// </summary>
-		internal IList GetList(string name)
-		{
-			switch (name)
-			{
+		internal IList GetList( string name ) {
+			switch( name ) {
 				case "ViewDefectFields": return _viewDefectFields;
 				case "AddDefectFields": return _addDefectFields;
 				case "EditDefectFields": return _editDefectFields;
@@ -119,12 +104,10 @@ namespace Telrino.OnTime.DataLayer
 	/// CustomerPortalSettingsHandler. Attachment and edit settings are bit masks: attachments
 	/// 1 view, 2 add to own, 4 add to public; edits 1 own, 2 public, 4 sign-in required.
 	/// </summary>
-	public class CustomerPortalSettings
-	{
+	public class CustomerPortalSettings {
 		private AccessibleFields _accessibleFields = new AccessibleFields();
 
-		public CustomerPortalSettings()
-		{
+		public CustomerPortalSettings() {
 			AllowViewDefects = false;
 			RequireViewDefectsAuthentication = false;
 			AllowAddDefects = false;
@@ -185,8 +168,7 @@ namespace Telrino.OnTime.DataLayer
 		public string ForgotPasswordEmailMessage { get; set; }
 		#endregion
 
-		public AccessibleFields AccessibleFields
-		{
+		public AccessibleFields AccessibleFields {
 			get { return _accessibleFields; }
 		}
 	}

@@ -1,11 +1,9 @@
-namespace Telrino.OnTime.DataLayer
-{
+namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// Kinds of saved filters; the values are the codes stored in filters.filtertype. The lower-case
 	/// names are the same values under the spelling part of the code uses.
 	/// </summary>
-	public enum FilterTypes
-	{
+	public enum FilterTypes {
 		Defect = 1,
 		Feature = 2,
 		Task = 3,
@@ -16,8 +14,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Record types of the fields table (fields.recordtype).
 	/// </summary>
-	public enum FieldRecordTypes
-	{
+	public enum FieldRecordTypes {
 		Defect = 1,
 		Feature = 2,
 		Task = 3,
@@ -27,8 +24,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Record types a workflow step belongs to (workflowsteps.workflowsteptype).
 	/// </summary>
-	public enum WorkflowStepTypes
-	{
+	public enum WorkflowStepTypes {
 		Defect = 1,
 		Feature = 2
 	}
@@ -36,8 +32,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// What a workflow step makes the user edit before it runs.
 	/// </summary>
-	public enum ForceEditTypes
-	{
+	public enum ForceEditTypes {
 		None = 0,
 		Modal = 1,
 		Description = 2,
@@ -49,8 +44,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// What a workflow step does with the item's completion date.
 	/// </summary>
-	public enum CompletionDateTypes
-	{
+	public enum CompletionDateTypes {
 		NoChange = 0,
 		ClearDate = 1,
 		SetDate = 2
@@ -59,8 +53,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// Status of a customer contact (customercontacts.status): self-registered contacts start as New.
 	/// </summary>
-	public enum CustomerContactStatus
-	{
+	public enum CustomerContactStatus {
 		New = 0,
 		Approved = 1,
 		Rejected = 2
@@ -69,8 +62,7 @@ namespace Telrino.OnTime.DataLayer
 	/// <summary>
 	/// The customer status filter of the admin site; value for value the same as CustomerContactStatus.
 	/// </summary>
-	public enum CustomerPortalStatus
-	{
+	public enum CustomerPortalStatus {
 		New = (int)CustomerContactStatus.New,
 		Approved = (int)CustomerContactStatus.Approved,
 		Rejected = (int)CustomerContactStatus.Rejected

@@ -3,13 +3,11 @@ using System.Collections;
 using System.Data;
 using Npgsql;
 
-namespace Telrino.OnTime.DataLayer
-{
+namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// A project; top-level projects have ParentId 0.
 	/// </summary>
-	public class Project
-	{
+	public class Project {
 		private int _projectId = 0;
 		private string _name = "";
 		private bool _isActive = true;
@@ -18,44 +16,37 @@ namespace Telrino.OnTime.DataLayer
 		private DateTime _dueDate = OnTimeConstants.MinValidDate;
 		private string _description = "";
 
-		public int ProjectId
-		{
+		public int ProjectId {
 			get { return _projectId; }
 			set { _projectId = value; }
 		}
 
-		public string Name
-		{
+		public string Name {
 			get { return _name; }
 			set { _name = value; }
 		}
 
-		public bool IsActive
-		{
+		public bool IsActive {
 			get { return _isActive; }
 			set { _isActive = value; }
 		}
 
-		public int ParentId
-		{
+		public int ParentId {
 			get { return _parentId; }
 			set { _parentId = value; }
 		}
 
-		public DateTime StartDate
-		{
+		public DateTime StartDate {
 			get { return _startDate; }
 			set { _startDate = value; }
 		}
 
-		public DateTime DueDate
-		{
+		public DateTime DueDate {
 			get { return _dueDate; }
 			set { _dueDate = value; }
 		}
 
-		public string Description
-		{
+		public string Description {
 			get { return _description; }
 			set { _description = value; }
 		}
@@ -66,15 +57,13 @@ namespace Telrino.OnTime.DataLayer
 	/// StartDate, DueDate, Description and Path, the ids from the top project down to the project's
 	/// own, between pipes (e.g. "|1|4|9|").
 	/// </summary>
-	public class Projects : DataAccess
-	{
+	public class Projects : DataAccess {
 		private const string SelectSql = "SELECT projectid AS \"ProjectId\", name AS \"Name\", parentid AS \"ParentId\", isactive AS \"IsActive\", startdate AS \"StartDate\", " +
 			"duedate AS \"DueDate\", description AS \"Description\" FROM projects";
 
-		public DataSet GetAllDataSet()
-		{
-			DataSet ds = GetDataSet(SelectSql + " ORDER BY name, projectid");
-			AddPaths(ds.Tables[0]);
+		public DataSet GetAllDataSet() {
+			DataSet ds = GetDataSet( SelectSql + " ORDER BY name, projectid" );
+			AddPaths( ds.Tables[0] );
 			return ds;
 		}
 
@@ -82,34 +71,32 @@ namespace Telrino.OnTime.DataLayer
 		/// The projects whose defects or features the user may see, with their parents so the tree
 		/// stays whole.
 		/// </summary>
-		public DataSet GetVisibleProjects(Permissions permissions)
-		{
+		public DataSet GetVisibleProjects( Permissions permissions ) {
 			DataSet ds = GetAllDataSet();
 			DataTable table = ds.Tables[0];
 			Hashtable keep = new Hashtable();
-			foreach (DataRow dr in table.Rows)
-			{
+			foreach( DataRow dr in table.Rows ) {
 				int projectId = (int)dr["ProjectId"];
-				if (permissions.HasProjectFeatureAccess(projectId, SecuredProjectFeatures.ViewDefects) || permissions.HasProjectFeatureAccess(projectId, SecuredProjectFeatures.ViewFeatures))
-				{
-					foreach (string id in ((string)dr["Path"]).Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+				if( permissions.HasProjectFeatureAccess( projectId, SecuredProjectFeatures.ViewDefects ) || permissions.HasProjectFeatureAccess( projectId, SecuredProjectFeatures.ViewFeatures ) ) {
+					foreach( string id in ( (string)dr["Path"] ).Split( new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries ) ) {
 						keep[id] = true;
+					}
 				}
 			}
-			for (int i = table.Rows.Count - 1; i >= 0; i--)
-			{
-				if (!keep.ContainsKey(table.Rows[i]["ProjectId"].ToString()))
-					table.Rows.RemoveAt(i);
+			for( int i = table.Rows.Count - 1; i >= 0; i-- ) {
+				if( !keep.ContainsKey( table.Rows[i]["ProjectId"].ToString() ) ) {
+					table.Rows.RemoveAt( i );
+				}
 			}
 			table.AcceptChanges();
 			return ds;
 		}
 
-		public Project GetByProjectId(int projectId)
-		{
-			DataSet ds = GetDataSet(SelectSql + " WHERE projectid = @id", Param("id", projectId));
-			if (ds.Tables[0].Rows.Count == 0)
+		public Project GetByProjectId( int projectId ) {
+			DataSet ds = GetDataSet( SelectSql + " WHERE projectid = @id", Param( "id", projectId ) );
+			if( ds.Tables[0].Rows.Count == 0 ) {
 				return null;
+			}
 			DataRow dr = ds.Tables[0].Rows[0];
 			Project project = new Project();
 			project.ProjectId = (int)dr["ProjectId"];
@@ -125,53 +112,47 @@ namespace Telrino.OnTime.DataLayer
 		/// <summary>
 		/// Adds the project and sets its ProjectId.
 		/// </summary>
-		public void AddProject(Project project)
-		{
-			project.ProjectId = Convert.ToInt32(ExecuteScalar("INSERT INTO projects (name, parentid, isactive, startdate, duedate, description) " +
-				"VALUES (@name, @parentid, @isactive, @startdate, @duedate, @description) RETURNING projectid", GetParameters(project)));
+		public void AddProject( Project project ) {
+			project.ProjectId = Convert.ToInt32( ExecuteScalar( "INSERT INTO projects (name, parentid, isactive, startdate, duedate, description) " +
+				"VALUES (@name, @parentid, @isactive, @startdate, @duedate, @description) RETURNING projectid", GetParameters( project ) ) );
 		}
 
-		public void UpdateProject(Project project)
-		{
-			NpgsqlParameter[] parameters = GetParameters(project);
-			Array.Resize(ref parameters, parameters.Length + 1);
-			parameters[parameters.Length - 1] = Param("id", project.ProjectId);
-			ExecuteNonQuery("UPDATE projects SET name = @name, parentid = @parentid, isactive = @isactive, startdate = @startdate, duedate = @duedate, " +
-				"description = @description WHERE projectid = @id", parameters);
+		public void UpdateProject( Project project ) {
+			NpgsqlParameter[] parameters = GetParameters( project );
+			Array.Resize( ref parameters, parameters.Length + 1 );
+			parameters[parameters.Length - 1] = Param( "id", project.ProjectId );
+			ExecuteNonQuery( "UPDATE projects SET name = @name, parentid = @parentid, isactive = @isactive, startdate = @startdate, duedate = @duedate, " +
+				"description = @description WHERE projectid = @id", parameters );
 		}
 
-		public void Delete(int projectId)
-		{
-			ExecuteNonQuery("DELETE FROM projects WHERE projectid = @id", Param("id", projectId));
+		public void Delete( int projectId ) {
+			ExecuteNonQuery( "DELETE FROM projects WHERE projectid = @id", Param( "id", projectId ) );
 		}
 
-		private static NpgsqlParameter[] GetParameters(Project project)
-		{
+		private static NpgsqlParameter[] GetParameters( Project project ) {
 			return new NpgsqlParameter[] {
-				Param("name", project.Name ?? ""),
-				Param("parentid", project.ParentId),
-				Param("isactive", project.IsActive),
-				Param("startdate", project.StartDate),
-				Param("duedate", project.DueDate),
-				Param("description", project.Description ?? "") };
+				Param( "name", project.Name ?? "" ),
+				Param( "parentid", project.ParentId ),
+				Param( "isactive", project.IsActive ),
+				Param( "startdate", project.StartDate ),
+				Param( "duedate", project.DueDate ),
+				Param( "description", project.Description ?? "" ) };
 		}
 
-		private static void AddPaths(DataTable table)
-		{
+		private static void AddPaths( DataTable table ) {
 			Hashtable parents = new Hashtable();
-			foreach (DataRow dr in table.Rows)
+			foreach( DataRow dr in table.Rows ) {
 				parents[(int)dr["ProjectId"]] = (int)dr["ParentId"];
+			}
 
-			table.Columns.Add("Path", typeof(string));
-			foreach (DataRow dr in table.Rows)
-			{
+			table.Columns.Add( "Path", typeof(string) );
+			foreach( DataRow dr in table.Rows ) {
 				string path = "|";
 				int id = (int)dr["ProjectId"];
 				// walk up to the top, stopping at a missing parent or a loop
-				for (int depth = 0; id != 0 && depth <= parents.Count; depth++)
-				{
+				for( int depth = 0; id != 0 && depth <= parents.Count; depth++ ) {
 					path = "|" + id + path;
-					id = parents.ContainsKey(id) ? (int)parents[id] : 0;
+					id = parents.ContainsKey( id ) ? (int)parents[id] : 0;
 				}
 				dr["Path"] = path;
 			}

@@ -2,13 +2,11 @@ using System;
 using System.Data;
 using Npgsql;
 
-namespace Telrino.OnTime.DataLayer
-{
+namespace Telrino.OnTime.DataLayer {
 	/// <summary>
 	/// A step of the defect or feature workflow and what running it does to the item.
 	/// </summary>
-	public class WorkflowStep
-	{
+	public class WorkflowStep {
 		public int WorkflowStepId { get; internal set; }
 		public string Name { get; internal set; }
 		public WorkflowStepTypes WorkflowStepType { get; internal set; }
@@ -29,25 +27,22 @@ namespace Telrino.OnTime.DataLayer
 	/// Reads the workflowsteps table; the sets hold WorkflowStepId, Name, WorkflowStepType and
 	/// DisplayOrder, in display order.
 	/// </summary>
-	public class WorkflowSteps : DataAccess
-	{
+	public class WorkflowSteps : DataAccess {
 		private const string SelectSql = "SELECT workflowstepid AS \"WorkflowStepId\", name AS \"Name\", workflowsteptype AS \"WorkflowStepType\", displayorder AS \"DisplayOrder\" FROM workflowsteps";
 
-		public DataSet GetAllDataSet()
-		{
-			return GetDataSet(SelectSql + " ORDER BY workflowsteptype, displayorder, workflowstepid");
+		public DataSet GetAllDataSet() {
+			return GetDataSet( SelectSql + " ORDER BY workflowsteptype, displayorder, workflowstepid" );
 		}
 
-		public DataSet GetByWorkflowStepType(WorkflowStepTypes workflowStepType)
-		{
-			return GetDataSet(SelectSql + " WHERE workflowsteptype = @type ORDER BY displayorder, workflowstepid", Param("type", (int)workflowStepType));
+		public DataSet GetByWorkflowStepType( WorkflowStepTypes workflowStepType ) {
+			return GetDataSet( SelectSql + " WHERE workflowsteptype = @type ORDER BY displayorder, workflowstepid", Param( "type", (int)workflowStepType ) );
 		}
 
-		public WorkflowStep GetByWorkflowStepId(int workflowStepId)
-		{
-			DataSet ds = GetDataSet("SELECT * FROM workflowsteps WHERE workflowstepid = @id", Param("id", workflowStepId));
-			if (ds.Tables[0].Rows.Count == 0)
+		public WorkflowStep GetByWorkflowStepId( int workflowStepId ) {
+			DataSet ds = GetDataSet( "SELECT * FROM workflowsteps WHERE workflowstepid = @id", Param( "id", workflowStepId ) );
+			if( ds.Tables[0].Rows.Count == 0 ) {
 				return null;
+			}
 			DataRow dr = ds.Tables[0].Rows[0];
 			WorkflowStep step = new WorkflowStep();
 			step.WorkflowStepId = (int)dr["workflowstepid"];
