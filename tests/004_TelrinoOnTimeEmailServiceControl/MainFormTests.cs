@@ -155,7 +155,7 @@ namespace Telrino.Tests.EmailServiceControl {
 				finally {
 					settings.ConString = ConString;
 					NpgsqlConnection.ClearAllPools();
-					new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
+					TestDatabase.Drop( builder.ConnectionString );
 				}
 			}
 		}

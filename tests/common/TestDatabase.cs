@@ -48,9 +48,21 @@ namespace Telrino.Tests.Common {
 			return conString;
 		}
 
+		/// <summary>
+		/// Drops the database and ends the connections to it. An autovacuum worker visiting it can't
+		/// be ended by the (non-superuser) test role, so a refusal is tried again shortly after.
+		/// </summary>
 		internal static void Drop( string conString ) {
 			string name = new Npgsql.NpgsqlConnectionStringBuilder( conString ).Database;
-			new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
+			for( int attempt = 1; ; attempt++ ) {
+				try {
+					new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
+					return;
+				}
+				catch( SqlPermissionDeniedException ) when( attempt < 20 ) {
+					System.Threading.Thread.Sleep( 500 );
+				}
+			}
 		}
 	}
 }
