@@ -35,9 +35,34 @@ namespace Telrino.Tests.Common {
 			return conString;
 		}
 
+		/// <summary>
+		/// A new database at schema version 1: empty, then the first upgrade step (database/schema.sql,
+		/// as embedded in Telrino.OnTime) only. Drop removes it.
+		/// </summary>
+		internal static string CreateVersion1() {
+			string conString = Create( false );
+			using( System.IO.Stream stream = typeof(OnTimeDatabase).Assembly.GetManifestResourceStream( "Telrino.OnTime.DataLayer.schema.sql" ) )
+			using( System.IO.StreamReader reader = new System.IO.StreamReader( stream ) ) {
+				new DataAccess( conString ).ExecuteNonQuery( reader.ReadToEnd() );
+			}
+			return conString;
+		}
+
+		/// <summary>
+		/// Drops the database and ends the connections to it. An autovacuum worker visiting it can't
+		/// be ended by the (non-superuser) test role, so a refusal is tried again shortly after.
+		/// </summary>
 		internal static void Drop( string conString ) {
 			string name = new Npgsql.NpgsqlConnectionStringBuilder( conString ).Database;
-			new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
+			for( int attempt = 1; ; attempt++ ) {
+				try {
+					new DataAccess( ConString ).ExecuteNonQuery( "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)" );
+					return;
+				}
+				catch( SqlPermissionDeniedException ) when( attempt < 20 ) {
+					System.Threading.Thread.Sleep( 500 );
+				}
+			}
 		}
 	}
 }

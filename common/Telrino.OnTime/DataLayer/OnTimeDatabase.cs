@@ -13,9 +13,10 @@ namespace Telrino.OnTime.DataLayer {
 
 		/// <summary>
 		/// The upgrade steps: UpgradeScripts[n] brings version n to version n + 1. Each is a
-		/// resource of this assembly (database/schema.sql for a database without the schema).
+		/// resource of this assembly: database/schema.sql for a database without the schema,
+		/// database/upgrade-2.sql for version 1.
 		/// </summary>
-		private static readonly string[] UpgradeScripts = { "Telrino.OnTime.DataLayer.schema.sql" };
+		private static readonly string[] UpgradeScripts = { "Telrino.OnTime.DataLayer.schema.sql", "Telrino.OnTime.DataLayer.upgrade-2.sql" };
 
 		#region Constructor
 
@@ -62,7 +63,7 @@ namespace Telrino.OnTime.DataLayer {
 		public MinProductVersions GetMinProductVersions() {
 			DataSet ds;
 			try {
-				ds = GetDataSet( "SELECT minontimewebversion, minemailserviceversion, minvsnetversion FROM minproductversions" );
+				ds = GetDataSet( "SELECT minontimewebversion, minemailserviceversion FROM minproductversions" );
 			}
 			catch( PostgresException e ) when( e.SqlState == "42P01" ) {
 				return null;
@@ -74,7 +75,6 @@ namespace Telrino.OnTime.DataLayer {
 			MinProductVersions versions = new MinProductVersions();
 			versions.MinOnTimeWebVersion = Convert.ToInt32( row["minontimewebversion"] );
 			versions.MinEmailServiceVersion = Convert.ToInt32( row["minemailserviceversion"] );
-			versions.MinVSNetVersion = Convert.ToInt32( row["minvsnetversion"] );
 			return versions;
 		}
 
