@@ -25,7 +25,8 @@ while [ $# -gt 0 ]; do
 done
 password=ontime
 if ! pg_lsclusters -h | awk '$1 == "15" && $2 == "main" { print $4 }' | grep -q online; then
-	pg_ctlcluster 15 main start
+	# its messages (e.g. "removed stale pid file.") go to stderr: stdout carries only the connection string
+	pg_ctlcluster 15 main start >&2
 fi
 as_postgres() { PGOPTIONS="-c client_min_messages=warning" runuser -u postgres -- psql -q -v ON_ERROR_STOP=1 -d postgres "$@"; }
 if [ -z "$(as_postgres -tAc "SELECT 1 FROM pg_roles WHERE rolname = 'ontime'")" ]; then

@@ -40,10 +40,11 @@ rm -f "$site_dir"/*/ontime.config
 printf '<?xml version="1.0"?>\n<AppSettings>\n  <ShowLoginInfo>false</ShowLoginInfo>\n</AppSettings>\n' > "$site_dir/nodb/ontime.config"
 ONTIME_CONSTRING="$ONTIME_TEST_CONSTRING" NO_BUILD=1 bash scripts/serve-003.sh start "$site_port" "$site_dir/site" >/dev/null
 NO_BUILD=1 bash scripts/serve-003.sh start "$((site_port + 1))" "$site_dir/nodb" >/dev/null
-cleanup="$cleanup bash scripts/serve-003.sh stop $site_port; bash scripts/serve-003.sh stop $((site_port + 1)); rm -rf $site_dir;"
+cleanup="$cleanup bash $PWD/scripts/serve-003.sh stop $site_port; bash $PWD/scripts/serve-003.sh stop $((site_port + 1)); rm -rf $site_dir;"
 export TELRINO_SITE_URL="http://127.0.0.1:$site_port" TELRINO_SITE_NODB_URL="http://127.0.0.1:$((site_port + 1))"
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-mono "$runner" tests/bin/Release/net48/Telrino.Tests.dll -noshadow -parallel none 2>&1 | tee "$log"
+# A test left waiting (e.g. in a dialog nobody answers) ends the run as failed after 20 minutes instead of stalling CI.
+timeout 1200 mono "$runner" tests/bin/Release/net48/Telrino.Tests.dll -noshadow -parallel none 2>&1 | tee "$log"
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" "$log" | tail -n 1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<< "$summary")
 errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<< "$summary")
