@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
+using Telrino.OnTime.DataLayer;
 using Telrino.OnTime.Settings;
 using Telrino.OnTimeVSNet;
 using Telrino.Tests.Common;
@@ -91,6 +93,38 @@ namespace Telrino.Tests.OnTimeVSNet
 		public void SetField(string name, object value) => Private.SetField(Control, name, value);
 
 		public object Call(string method, params object[] args) => Private.Call(Control, method, args);
+
+		/// <summary>
+		/// What LoadControl does once the checks have passed, for a user the test made (the tests begin behind
+		/// the product check, which refuses here): the settings point at the test database, the thread principal
+		/// is named by the user id, and the data are loaded and filled in.
+		/// </summary>
+		public void SignIn(User user)
+		{
+			AppSettings settings = Field<AppSettings>("_settings");
+			settings.ConString = TestConString;
+			AppDomain.CurrentDomain.SetData("AppSettings", settings);
+			Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(user.UserId.ToString()), new string[0]);
+			SetField("_currentUser", new Users().GetByUserId(user.UserId));
+			Call("SetSettings");
+			Call("RefreshData");
+			Call("RefreshControls");
+			Settle();
+		}
+
+		/// <summary>
+		/// Runs the message loop until the control's load, fill and item threads have ended (at most 20 s).
+		/// </summary>
+		public void Settle()
+		{
+			Stopwatch sw = Stopwatch.StartNew();
+			do
+			{
+				Pump(100);
+			}
+			while (sw.ElapsedMilliseconds < 20000 && new[] { "_loadThread", "_fillThread", "_itemThread" }.Select(Field<Thread>).Any(t => t != null && t.IsAlive));
+			Pump(200);
+		}
 
 		/// <summary>
 		/// Runs the message loop for a while, so Invoke calls of the worker threads get through.

@@ -230,15 +230,11 @@ namespace Telrino.Tests.OnTimeVSNet
 				tasks.AddTask(new Task { Name = "a task", ProjectId = project });
 				new Defects(PaneHost.TestConString).AddDefect(new Defect { Name = "c defect", ProjectId = project });
 				// behind the check: an administrator signed in, looking at the new project
-				AppDomain.CurrentDomain.SetData("AppSettings", new AppSettings { ConString = PaneHost.TestConString });
 				User admin = VsDb.AddUser(true);
 				admin.Settings.AddInSettings.SelectedProjectId = project;
 				admin.Settings.AddInSettings.SortString = "[Name] DESC";
-				host.SetField("_currentUser", admin);
-
-				host.Call("RefreshData");
-				host.Call("RefreshControls");
-				PaneHost.Pump(3000);
+				new Users(PaneHost.TestConString).UpdateUserSettings(admin);
+				host.SignIn(admin);
 
 				ListView list = host.Field<ColumnOrderListView>("itemsListView");
 				Assert.Equal(3, list.Items.Count);
