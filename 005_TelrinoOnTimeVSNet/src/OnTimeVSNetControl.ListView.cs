@@ -55,6 +55,25 @@ namespace Telrino.OnTimeVSNet
       itemsListView.Refresh();
     }
 
+    /// <summary>
+    /// A worker thread's body. On Mono an Abort that lands while System.Data stores a value reaches
+    /// the thread as an exception wrapping the ThreadAbortException, which would end the process;
+    /// here it ends the thread, as the abort itself does.
+    /// </summary>
+    private static ThreadStart Abortable(ThreadStart body)
+    {
+      return delegate
+      {
+        try
+        {
+          body();
+        }
+        catch(Exception e) when (e.InnerException is ThreadAbortException)
+        {
+        }
+      };
+    }
+
     #endregion
   }
 }

@@ -1008,7 +1008,7 @@ namespace Telrino.OnTimeVSNet
         _loadThread = null;
       }
 
-      _loadThread = new Thread(new ThreadStart(RefreshDataThreaded));
+      _loadThread = new Thread(Abortable(RefreshDataThreaded));
       _loadThread.Name = Guid.NewGuid().ToString();
       _loadThread.IsBackground = true;
       _loadThread.Start();
@@ -1262,7 +1262,7 @@ namespace Telrino.OnTimeVSNet
         _fillThread = null;
       }
 
-      _fillThread = new Thread(new ThreadStart(RefreshControlsThreaded));
+      _fillThread = new Thread(Abortable(RefreshControlsThreaded));
       _fillThread.Name = Guid.NewGuid().ToString();
       _fillThread.IsBackground = true;
       _fillThread.Start();
@@ -1324,7 +1324,7 @@ namespace Telrino.OnTimeVSNet
         _itemThread = null;
       }
 
-      _itemThread = new Thread(new ThreadStart(FillItemsThreaded));
+      _itemThread = new Thread(Abortable(FillItemsThreaded));
       _itemThread.Name = Guid.NewGuid().ToString();
       _itemThread.IsBackground = true;
       _itemThread.Start();

@@ -245,5 +245,31 @@ namespace Telrino.Tests.OnTimeVSNet
 				Assert.True(host.Field<ButtonItem>("addTaskButtonItem").Enabled);
 			}
 		}
+
+		[Fact]
+		public void FillItems_ANewerFillAbortingOneMidRow_EndsOnlyThatThread()
+		{
+			using (PaneHost host = new PaneHost("Host=127.0.0.1;Port=1;Database=none;Username=none;Password=none;Timeout=2"))
+			{
+				host.Open();
+				int project = VsDb.AddProject(VsDb.Unique("many"), 0);
+				new DataAccess(PaneHost.TestConString).ExecuteNonQuery(
+					"INSERT INTO defects (name, projectid) SELECT 'd' || i, @p FROM generate_series(1, 300) i", DataAccess.Param("p", project));
+				User admin = VsDb.AddUser(true);
+				admin.Settings.AddInSettings.SelectedProjectId = project;
+				new Users(PaneHost.TestConString).UpdateUserSettings(admin);
+				host.SignIn(admin);
+
+				// Mono wraps an Abort landing in a DataRow store in an ArgumentException; unhandled, it ended the process.
+				for (int i = 0; i < 100; i++)
+				{
+					host.Call("FillItems");
+					Thread.Sleep(i % 7);
+				}
+				host.Settle();
+
+				Assert.Equal(300, host.Field<ColumnOrderListView>("itemsListView").Items.Count);
+			}
+		}
 	}
 }
