@@ -2609,7 +2609,7 @@ namespace Telrino.OnTimeVSNet
         {
           // If no project row matches, this adds a clause that is never true, so the list shows
           // nothing rather than falling back to all projects.
-          sb.Append(" and (");
+          sb.Append(join + "(");
           sb.Append(projectColumnName);
           sb.Append(" = -1)");
         }

@@ -71,7 +71,8 @@ namespace Telrino.OnTime.DataLayer {
 
 		/// <summary>
 		/// The defects of the project and the projects below it (all for 0), with the names of
-		/// their project, people, status, workflow step, priority and severity; keyed by DefectId.
+		/// their project, people, status, workflow step, priority and severity, and those ids, which saved
+		/// filters name; keyed by DefectId.
 		/// </summary>
 		public DataSet GetByProjectIdWithNames( int projectId ) {
 			return Items.Keyed( GetDataSet(
@@ -83,7 +84,8 @@ namespace Telrino.OnTime.DataLayer {
 				"d.percentcomplete::integer AS \"PercentComplete\", " + Items.Duration( "d.estimatedminutes" ) + " AS \"EstimatedDuration\", d.estimatedminutes AS \"DurationMinutes\", " +
 				Items.Duration( "d.actualminutes" ) + " AS \"ActualDuration\", d.actualminutes AS \"ActualMinutes\", d.buildnumber AS \"BuildNumber\", " +
 				"d.buildnumberoffix AS \"BuildNumberOfFix\", d.datefound AS \"DateFound\", d.datefixed AS \"DateFixed\", d.lastupdateddatetime AS \"LastUpdatedDateTime\", " +
-				"d.description AS \"Description\", d.notes AS \"Notes\", d.replicationprocedures AS \"ReplicationProcedures\", d.resolution AS \"Resolution\" " +
+				"d.description AS \"Description\", d.notes AS \"Notes\", d.replicationprocedures AS \"ReplicationProcedures\", d.resolution AS \"Resolution\", " +
+				"d.statustypeid AS \"StatusTypeId\", d.prioritytypeid AS \"PriorityTypeId\", d.severitytypeid AS \"SeverityTypeId\", d.assignedtoid AS \"AssignedToId\", d.reportedbyid AS \"ReportedById\" " +
 				"FROM defects d LEFT JOIN projects p ON p.projectid = d.projectid LEFT JOIN users a ON a.userid = d.assignedtoid " +
 				"LEFT JOIN users r ON r.userid = d.reportedbyid LEFT JOIN statustypes s ON s.statustypeid = d.statustypeid " +
 				"LEFT JOIN workflowsteps w ON w.workflowstepid = d.workflowstepid LEFT JOIN prioritytypes pr ON pr.prioritytypeid = d.prioritytypeid " +

@@ -65,7 +65,8 @@ namespace Telrino.OnTime.DataLayer {
 
 		/// <summary>
 		/// The features of the project and the projects below it (all for 0), with the names of
-		/// their project, people, status, workflow step and priority; keyed by FeatureId.
+		/// their project, people, status, workflow step and priority, and those ids, which saved filters
+		/// name; keyed by FeatureId.
 		/// </summary>
 		public DataSet GetByProjectIdWithNames( int projectId ) {
 			return Items.Keyed( GetDataSet(
@@ -77,7 +78,8 @@ namespace Telrino.OnTime.DataLayer {
 				Items.Duration( "f.estimatedminutes" ) + " AS \"EstimatedDuration\", f.estimatedminutes AS \"DurationMinutes\", " +
 				Items.Duration( "f.actualminutes" ) + " AS \"ActualDuration\", f.actualminutes AS \"ActualMinutes\", f.plannedbuildnumber AS \"PlannedBuildNumber\", " +
 				"f.startdate AS \"StartDate\", f.duedate AS \"DueDate\", f.completiondate AS \"CompletionDate\", f.lastupdateddatetime AS \"LastUpdatedDateTime\", " +
-				"f.description AS \"Description\", f.notes AS \"Notes\" " +
+				"f.description AS \"Description\", f.notes AS \"Notes\", " +
+				"f.statustypeid AS \"StatusTypeId\", f.prioritytypeid AS \"PriorityTypeId\", f.assignedtoid AS \"AssignedToId\", f.requestedbyid AS \"RequestedById\" " +
 				"FROM features f LEFT JOIN projects p ON p.projectid = f.projectid LEFT JOIN users a ON a.userid = f.assignedtoid " +
 				"LEFT JOIN users r ON r.userid = f.requestedbyid LEFT JOIN statustypes s ON s.statustypeid = f.statustypeid " +
 				"LEFT JOIN workflowsteps w ON w.workflowstepid = f.workflowstepid LEFT JOIN prioritytypes pr ON pr.prioritytypeid = f.prioritytypeid " +

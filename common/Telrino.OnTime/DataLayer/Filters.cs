@@ -8,16 +8,44 @@ namespace Telrino.OnTime.DataLayer {
 	/// </summary>
 	public class Filter {
 		private string _filterString;
+		private FilterTypes _filterType;
+		private string _conString;
 
-		internal Filter( string filterString ) {
+		internal Filter( string filterString, FilterTypes filterType, string conString ) {
 			_filterString = filterString;
+			_filterType = filterType;
+			_conString = conString;
 		}
 
 		/// <summary>
-		/// True when the filter has an expression to apply.
+		/// True when the filter has an expression to apply, and for defects, features and tasks one
+		/// their item set (GetByProjectIdWithNames) can apply: Select on it would otherwise throw.
 		/// </summary>
 		public bool IsFilterValid() {
-			return _filterString.Trim() != "";
+			if( _filterString.Trim() == "" ) {
+				return false;
+			}
+			DataSet items;
+			switch( _filterType ) {
+				case FilterTypes.Defect:
+					items = new Defects( _conString ).GetByProjectIdWithNames( -1 );
+					break;
+				case FilterTypes.Feature:
+					items = new Features( _conString ).GetByProjectIdWithNames( -1 );
+					break;
+				case FilterTypes.Task:
+					items = new Tasks( _conString ).GetByProjectIdWithNames( -1, true );
+					break;
+				default:
+					return true;
+			}
+			try {
+				items.Tables[0].Select( _filterString );
+				return true;
+			}
+			catch( InvalidExpressionException ) {
+				return false;
+			}
 		}
 
 		/// <summary>
@@ -54,7 +82,7 @@ namespace Telrino.OnTime.DataLayer {
 			if( ds.Tables[0].Rows.Count == 0 ) {
 				return null;
 			}
-			return new Filter( ds.Tables[0].Rows[0]["FilterString"].ToString() );
+			return new Filter( ds.Tables[0].Rows[0]["FilterString"].ToString(), (FilterTypes)(int)ds.Tables[0].Rows[0]["FilterType"], ConnectionString );
 		}
 	}
 }
