@@ -55,6 +55,22 @@ namespace Telrino.OnTimeVSNet
       itemsListView.Refresh();
     }
 
+    /// <summary>
+    /// Runs FillItemsThreaded on _itemThread. A newer fill aborts it; an abort that lands inside a
+    /// DataRow assignment comes out wrapped in the DataSet's ArgumentException, which would end the
+    /// process, so it ends only this thread, as the abort meant.
+    /// </summary>
+    private void FillItemsThreadedUntilAborted()
+    {
+      try
+      {
+        FillItemsThreaded();
+      }
+      catch(ArgumentException) when((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+      {
+      }
+    }
+
     #endregion
   }
 }

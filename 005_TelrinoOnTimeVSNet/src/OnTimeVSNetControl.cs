@@ -1324,7 +1324,7 @@ namespace Telrino.OnTimeVSNet
         _itemThread = null;
       }
 
-      _itemThread = new Thread(new ThreadStart(FillItemsThreaded));
+      _itemThread = new Thread(new ThreadStart(FillItemsThreadedUntilAborted));
       _itemThread.Name = Guid.NewGuid().ToString();
       _itemThread.IsBackground = true;
       _itemThread.Start();

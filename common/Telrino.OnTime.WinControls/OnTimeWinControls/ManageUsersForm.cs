@@ -10,9 +10,10 @@ using Telrino.OnTimeConfiguration;
 
 namespace Telrino.OnTimeWinControls {
 	/// <summary>
-	/// Lists the users, adds a user who signs in with login id and password, and opens the
-	/// activation of the product (ProductToActivate). What it changes it stores at once; Close
-	/// returns OK.
+	/// Lists the users, adds a user who signs in with login id and password, edits, deactivates
+	/// and reactivates the chosen one, grants or takes away its features and its features per
+	/// project (or for every project), and opens the activation of the product (ProductToActivate).
+	/// What it changes it stores at once; Close returns OK.
 	/// </summary>
 	public class ManageUsersForm : System.Windows.Forms.Form {
 
@@ -32,6 +33,12 @@ namespace Telrino.OnTimeWinControls {
 		private System.Windows.Forms.Label passwordLabel;
 		private System.Windows.Forms.TextBox passwordTextBox;
 		private System.Windows.Forms.Button addButton;
+		private System.Windows.Forms.Button saveButton;
+		private System.Windows.Forms.GroupBox permissionsGroupBox;
+		private System.Windows.Forms.CheckedListBox featuresListBox;
+		private System.Windows.Forms.ComboBox projectComboBox;
+		private System.Windows.Forms.CheckedListBox projectFeaturesListBox;
+		private System.Windows.Forms.Button deactivateButton;
 		private System.Windows.Forms.Button activateButton;
 		private System.Windows.Forms.Button closeButton;
 		private System.ComponentModel.Container components = null;
@@ -41,6 +48,19 @@ namespace Telrino.OnTimeWinControls {
 		private string _settingsPath = "";
 		private bool _allowGrouping = true;
 		private ValidProducts _productToActivate = ValidProducts.OnTimeWeb;
+		private User _selectedUser = null;
+		private bool _showing = false;
+		private static readonly SecuredFeatures[] Features = (SecuredFeatures[])Enum.GetValues( typeof(SecuredFeatures) );
+		private static readonly SecuredProjectFeatures[] ProjectFeatures = (SecuredProjectFeatures[])Enum.GetValues( typeof(SecuredProjectFeatures) );
+
+		private class ProjectItem {
+			public int ProjectId;
+			public string Text;
+
+			public override string ToString() {
+				return Text;
+			}
+		}
 
 		#endregion
 
@@ -53,6 +73,12 @@ namespace Telrino.OnTimeWinControls {
 			loginColumnHeader.Text = DialogResources.Manager.GetString( "users_Login" );
 			nameColumnHeader.Text = DialogResources.Manager.GetString( "users_Name" );
 			activeColumnHeader.Text = DialogResources.Manager.GetString( "users_Active" );
+			foreach( SecuredFeatures feature in Features ) {
+				featuresListBox.Items.Add( FeatureText( feature.ToString() ) );
+			}
+			foreach( SecuredProjectFeatures feature in ProjectFeatures ) {
+				projectFeaturesListBox.Items.Add( FeatureText( feature.ToString() ) );
+			}
 		}
 
 		protected override void Dispose( bool disposing ) {
@@ -122,9 +148,16 @@ namespace Telrino.OnTimeWinControls {
 			this.passwordLabel = new System.Windows.Forms.Label();
 			this.passwordTextBox = new System.Windows.Forms.TextBox();
 			this.addButton = new System.Windows.Forms.Button();
+			this.saveButton = new System.Windows.Forms.Button();
+			this.permissionsGroupBox = new System.Windows.Forms.GroupBox();
+			this.featuresListBox = new System.Windows.Forms.CheckedListBox();
+			this.projectComboBox = new System.Windows.Forms.ComboBox();
+			this.projectFeaturesListBox = new System.Windows.Forms.CheckedListBox();
+			this.deactivateButton = new System.Windows.Forms.Button();
 			this.activateButton = new System.Windows.Forms.Button();
 			this.closeButton = new System.Windows.Forms.Button();
 			this.addGroupBox.SuspendLayout();
+			this.permissionsGroupBox.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// usersListView
@@ -139,6 +172,9 @@ namespace Telrino.OnTimeWinControls {
 			this.usersListView.Size = new System.Drawing.Size(400, 160);
 			this.usersListView.TabIndex = 0;
 			this.usersListView.View = System.Windows.Forms.View.Details;
+			this.usersListView.HideSelection = false;
+			this.usersListView.MultiSelect = false;
+			this.usersListView.SelectedIndexChanged += new System.EventHandler(this.usersListView_SelectedIndexChanged);
 			// 
 			// loginColumnHeader
 			// 
@@ -166,12 +202,13 @@ namespace Telrino.OnTimeWinControls {
 			this.addGroupBox.Controls.Add(this.passwordLabel);
 			this.addGroupBox.Controls.Add(this.passwordTextBox);
 			this.addGroupBox.Controls.Add(this.addButton);
+			this.addGroupBox.Controls.Add(this.saveButton);
 			this.addGroupBox.Location = new System.Drawing.Point(12, 180);
 			this.addGroupBox.Name = "addGroupBox";
 			this.addGroupBox.Size = new System.Drawing.Size(400, 100);
 			this.addGroupBox.TabIndex = 1;
 			this.addGroupBox.TabStop = false;
-			this.addGroupBox.Text = "res_users_AddUser";
+			this.addGroupBox.Text = "res_users_User";
 			// 
 			// loginLabel
 			// 
@@ -235,12 +272,72 @@ namespace Telrino.OnTimeWinControls {
 			// 
 			// addButton
 			// 
-			this.addButton.Location = new System.Drawing.Point(315, 71);
+			this.addButton.Location = new System.Drawing.Point(234, 71);
 			this.addButton.Name = "addButton";
 			this.addButton.Size = new System.Drawing.Size(75, 23);
 			this.addButton.TabIndex = 4;
 			this.addButton.Text = "res_users_Add";
 			this.addButton.Click += new System.EventHandler(this.addButton_Click);
+			// 
+			// saveButton
+			// 
+			this.saveButton.Enabled = false;
+			this.saveButton.Location = new System.Drawing.Point(315, 71);
+			this.saveButton.Name = "saveButton";
+			this.saveButton.Size = new System.Drawing.Size(75, 23);
+			this.saveButton.TabIndex = 5;
+			this.saveButton.Text = "res_users_Save";
+			this.saveButton.Click += new System.EventHandler(this.saveButton_Click);
+			// 
+			// permissionsGroupBox
+			// 
+			this.permissionsGroupBox.Controls.Add(this.featuresListBox);
+			this.permissionsGroupBox.Controls.Add(this.projectComboBox);
+			this.permissionsGroupBox.Controls.Add(this.projectFeaturesListBox);
+			this.permissionsGroupBox.Enabled = false;
+			this.permissionsGroupBox.Location = new System.Drawing.Point(424, 12);
+			this.permissionsGroupBox.Name = "permissionsGroupBox";
+			this.permissionsGroupBox.Size = new System.Drawing.Size(264, 268);
+			this.permissionsGroupBox.TabIndex = 4;
+			this.permissionsGroupBox.TabStop = false;
+			this.permissionsGroupBox.Text = "res_users_Permissions";
+			// 
+			// featuresListBox
+			// 
+			this.featuresListBox.CheckOnClick = true;
+			this.featuresListBox.Location = new System.Drawing.Point(8, 20);
+			this.featuresListBox.Name = "featuresListBox";
+			this.featuresListBox.Size = new System.Drawing.Size(248, 94);
+			this.featuresListBox.TabIndex = 0;
+			this.featuresListBox.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.featuresListBox_ItemCheck);
+			// 
+			// projectComboBox
+			// 
+			this.projectComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.projectComboBox.Location = new System.Drawing.Point(8, 122);
+			this.projectComboBox.Name = "projectComboBox";
+			this.projectComboBox.Size = new System.Drawing.Size(248, 21);
+			this.projectComboBox.TabIndex = 1;
+			this.projectComboBox.SelectedIndexChanged += new System.EventHandler(this.projectComboBox_SelectedIndexChanged);
+			// 
+			// projectFeaturesListBox
+			// 
+			this.projectFeaturesListBox.CheckOnClick = true;
+			this.projectFeaturesListBox.Location = new System.Drawing.Point(8, 150);
+			this.projectFeaturesListBox.Name = "projectFeaturesListBox";
+			this.projectFeaturesListBox.Size = new System.Drawing.Size(248, 109);
+			this.projectFeaturesListBox.TabIndex = 2;
+			this.projectFeaturesListBox.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.projectFeaturesListBox_ItemCheck);
+			// 
+			// deactivateButton
+			// 
+			this.deactivateButton.Enabled = false;
+			this.deactivateButton.Location = new System.Drawing.Point(150, 290);
+			this.deactivateButton.Name = "deactivateButton";
+			this.deactivateButton.Size = new System.Drawing.Size(100, 23);
+			this.deactivateButton.TabIndex = 5;
+			this.deactivateButton.Text = "res_users_Deactivate";
+			this.deactivateButton.Click += new System.EventHandler(this.deactivateButton_Click);
 			// 
 			// activateButton
 			// 
@@ -254,7 +351,7 @@ namespace Telrino.OnTimeWinControls {
 			// closeButton
 			// 
 			this.closeButton.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.closeButton.Location = new System.Drawing.Point(337, 290);
+			this.closeButton.Location = new System.Drawing.Point(613, 290);
 			this.closeButton.Name = "closeButton";
 			this.closeButton.Size = new System.Drawing.Size(75, 23);
 			this.closeButton.TabIndex = 3;
@@ -263,11 +360,13 @@ namespace Telrino.OnTimeWinControls {
 			// ManageUsersForm
 			// 
 			this.CancelButton = this.closeButton;
-			this.ClientSize = new System.Drawing.Size(424, 325);
+			this.ClientSize = new System.Drawing.Size(700, 325);
 			this.Controls.Add(this.usersListView);
 			this.Controls.Add(this.addGroupBox);
 			this.Controls.Add(this.activateButton);
 			this.Controls.Add(this.closeButton);
+			this.Controls.Add(this.permissionsGroupBox);
+			this.Controls.Add(this.deactivateButton);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -277,6 +376,7 @@ namespace Telrino.OnTimeWinControls {
 			this.Text = "res_users_Title";
 			this.Load += new System.EventHandler(this.ManageUsersForm_Load);
 			this.addGroupBox.ResumeLayout(false);
+			this.permissionsGroupBox.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
 
@@ -285,14 +385,33 @@ namespace Telrino.OnTimeWinControls {
 		#region Methods
 
 		private void ManageUsersForm_Load( object sender, System.EventArgs e ) {
-			FillUsers();
+			ProjectItem all = new ProjectItem();
+			all.Text = DialogResources.Manager.GetString( "users_AllProjects" );
+			projectComboBox.Items.Add( all );
+			foreach( DataRow dr in new Projects().GetAllDataSet().Tables[0].Rows ) {
+				ProjectItem item = new ProjectItem();
+				item.ProjectId = (int)dr["ProjectId"];
+				item.Text = dr["Name"].ToString();
+				projectComboBox.Items.Add( item );
+			}
+			projectComboBox.SelectedIndex = 0;
+			FillUsers( 0 );
+		}
+
+		/// <summary>
+		/// "ManageUsers" as "Manage Users".
+		/// </summary>
+		private static string FeatureText( string name ) {
+			return System.Text.RegularExpressions.Regex.Replace( name.Replace( "_", " " ), "([a-z])([A-Z])", "$1 $2" );
 		}
 
 		/// <summary>
 		/// Lists the users by name; with AllowGrouping the inactive ones come after the active.
+		/// The user with the id given (if any) is chosen.
 		/// </summary>
-		private void FillUsers() {
+		private void FillUsers( int selectUserId ) {
 			usersListView.Items.Clear();
+			ShowUser( null );
 			DataTable users = new Users().GetAllDataSet().Tables[0];
 			DataRow[] rows = _allowGrouping ? users.Select( "", "IsActive DESC" ) : users.Select();
 			foreach( DataRow dr in rows ) {
@@ -302,11 +421,113 @@ namespace Telrino.OnTimeWinControls {
 					DialogResources.Manager.GetString( (bool)dr["IsActive"] ? "users_Yes" : "users_No" ) } );
 				item.Tag = dr["UserId"];
 				usersListView.Items.Add( item );
+				item.Selected = (int)dr["UserId"] == selectUserId;
 			}
 		}
 
 		/// <summary>
-		/// Stores a new user with the login id and password given; false (with the reason shown)
+		/// Shows the user chosen in the fields (the password left blank) and its permissions; null
+		/// clears them.
+		/// </summary>
+		private void ShowUser( User user ) {
+			_selectedUser = user;
+			_showing = true;
+			loginTextBox.Text = user == null ? "" : user.LoginId;
+			firstNameTextBox.Text = user == null ? "" : user.FirstName;
+			lastNameTextBox.Text = user == null ? "" : user.LastName;
+			passwordTextBox.Text = "";
+			for( int i = 0; i < Features.Length; i++ ) {
+				featuresListBox.SetItemChecked( i, user != null && user.Permissions.IsFeatureGranted( Features[i] ) );
+			}
+			_showing = false;
+			ShowProjectFeatures();
+			saveButton.Enabled = deactivateButton.Enabled = permissionsGroupBox.Enabled = user != null;
+			deactivateButton.Text = DialogResources.Manager.GetString( user == null || user.IsActive ? "users_Deactivate" : "users_Reactivate" );
+		}
+
+		/// <summary>
+		/// Ticks the features the chosen user has on the chosen project (or on every project).
+		/// </summary>
+		private void ShowProjectFeatures() {
+			_showing = true;
+			for( int i = 0; i < ProjectFeatures.Length; i++ ) {
+				projectFeaturesListBox.SetItemChecked( i, _selectedUser != null && _selectedUser.Permissions.IsProjectFeatureGranted( SelectedProjectId, ProjectFeatures[i] ) );
+			}
+			_showing = false;
+		}
+
+		/// <summary>
+		/// The project chosen for the per-project features; 0 = every project.
+		/// </summary>
+		private int SelectedProjectId {
+			get {
+				ProjectItem item = projectComboBox.SelectedItem as ProjectItem;
+				return item != null ? item.ProjectId : 0;
+			}
+		}
+
+		private void usersListView_SelectedIndexChanged( object sender, System.EventArgs e ) {
+			if( usersListView.SelectedItems.Count == 0 ) {
+				ShowUser( null );
+			}
+			else {
+				ShowUser( new Users().GetByUserId( (int)usersListView.SelectedItems[0].Tag ) );
+			}
+		}
+
+		private void projectComboBox_SelectedIndexChanged( object sender, System.EventArgs e ) {
+			ShowProjectFeatures();
+		}
+
+		private void featuresListBox_ItemCheck( object sender, System.Windows.Forms.ItemCheckEventArgs e ) {
+			if( !_showing && _selectedUser != null ) {
+				_selectedUser.Permissions.SetFeatureAccess( Features[e.Index], e.NewValue == CheckState.Checked );
+			}
+		}
+
+		private void projectFeaturesListBox_ItemCheck( object sender, System.Windows.Forms.ItemCheckEventArgs e ) {
+			if( !_showing && _selectedUser != null ) {
+				_selectedUser.Permissions.SetProjectFeatureAccess( SelectedProjectId, ProjectFeatures[e.Index], e.NewValue == CheckState.Checked );
+			}
+		}
+
+		/// <summary>
+		/// Stores the chosen user's login id, names and (when one is entered) new password; false
+		/// (with the reason shown) when the login id is missing or another user's.
+		/// </summary>
+		internal bool SaveUser( string loginId, string firstName, string lastName, string password ) {
+			Users users = new Users();
+			User other = users.GetByLoginId( loginId.Trim().ToLower() );
+			if( loginId.Trim() == "" || ( other != null && other.UserId != _selectedUser.UserId ) ) {
+				MessageBox.Show( this, DialogResources.Manager.GetString( loginId.Trim() == "" ? "users_LoginRequired" : "users_LoginTaken" ), this.Text );
+				return false;
+			}
+			_selectedUser.LoginId = loginId.Trim().ToLower();
+			_selectedUser.FirstName = firstName.Trim();
+			_selectedUser.LastName = lastName.Trim();
+			if( password != "" ) {
+				_selectedUser.Password = Security.ComputeHash( password );
+			}
+			users.UpdateUser( _selectedUser );
+			FillUsers( _selectedUser.UserId );
+			return true;
+		}
+
+		private void saveButton_Click( object sender, System.EventArgs e ) {
+			SaveUser( loginTextBox.Text, firstNameTextBox.Text, lastNameTextBox.Text, passwordTextBox.Text );
+		}
+
+		/// <summary>
+		/// Deactivates the chosen user (who can then no longer sign in), or reactivates an inactive one.
+		/// </summary>
+		private void deactivateButton_Click( object sender, System.EventArgs e ) {
+			_selectedUser.IsActive = !_selectedUser.IsActive;
+			new Users().UpdateUser( _selectedUser );
+			FillUsers( _selectedUser.UserId );
+		}
+
+		/// <summary>
+		/// Stores a new user with the login id and password given and chooses it; false (with the reason shown)
 		/// when a field is missing or the login id is taken.
 		/// </summary>
 		internal bool AddUser( string loginId, string firstName, string lastName, string password ) {
@@ -325,17 +546,15 @@ namespace Telrino.OnTimeWinControls {
 			user.LastName = lastName.Trim();
 			user.Password = Security.ComputeHash( password );
 			users.AddUser( user );
-			FillUsers();
+			FillUsers( user.UserId );
 			return true;
 		}
 
+		/// <summary>
+		/// Adds the user whose fields are filled in; the new user is then chosen, for its permissions.
+		/// </summary>
 		private void addButton_Click( object sender, System.EventArgs e ) {
-			if( AddUser( loginTextBox.Text, firstNameTextBox.Text, lastNameTextBox.Text, passwordTextBox.Text ) ) {
-				loginTextBox.Text = "";
-				firstNameTextBox.Text = "";
-				lastNameTextBox.Text = "";
-				passwordTextBox.Text = "";
-			}
+			AddUser( loginTextBox.Text, firstNameTextBox.Text, lastNameTextBox.Text, passwordTextBox.Text );
 		}
 
 		/// <summary>

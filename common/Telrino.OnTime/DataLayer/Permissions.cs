@@ -38,6 +38,13 @@ namespace Telrino.OnTime.DataLayer {
 			if( this._isAdmin ) {
 				return true;
 			}
+			return IsFeatureGranted( feature );
+		}
+
+		/// <summary>
+		/// Whether a row grants the feature, whatever IsAdmin says (what the user manager shows and sets).
+		/// </summary>
+		public bool IsFeatureGranted( SecuredFeatures feature ) {
 			if( this._features == null ) {
 				ArrayList features = new ArrayList();
 				foreach( DataRow row in GetDataSet( "SELECT feature FROM userpermissions WHERE userid = @user", Param( "user", this._userId ) ).Tables[0].Rows ) {
@@ -46,6 +53,32 @@ namespace Telrino.OnTime.DataLayer {
 				this._features = features;
 			}
 			return this._features.Contains( (int)feature );
+		}
+
+		/// <summary>
+		/// Whether a row grants the feature on exactly this project (0 = every project), whatever IsAdmin says.
+		/// </summary>
+		public bool IsProjectFeatureGranted( int projectId, SecuredProjectFeatures feature ) {
+			return GetProjectFeatures().Select( "feature = " + (int)feature + " AND projectid = " + projectId ).Length > 0;
+		}
+
+		/// <summary>
+		/// Stores (granted) or removes the user's right on the feature.
+		/// </summary>
+		public void SetFeatureAccess( SecuredFeatures feature, bool granted ) {
+			ExecuteNonQuery( granted ? "INSERT INTO userpermissions (userid, feature) VALUES (@user, @feature) ON CONFLICT DO NOTHING"
+				: "DELETE FROM userpermissions WHERE userid = @user AND feature = @feature", Param( "user", this._userId ), Param( "feature", (int)feature ) );
+			ResetCache();
+		}
+
+		/// <summary>
+		/// Stores (granted) or removes the user's right on the feature for the project (0 = every project).
+		/// </summary>
+		public void SetProjectFeatureAccess( int projectId, SecuredProjectFeatures feature, bool granted ) {
+			ExecuteNonQuery( granted ? "INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@user, @project, @feature) ON CONFLICT DO NOTHING"
+				: "DELETE FROM userprojectpermissions WHERE userid = @user AND projectid = @project AND feature = @feature",
+				Param( "user", this._userId ), Param( "project", projectId ), Param( "feature", (int)feature ) );
+			ResetCache();
 		}
 
 		/// <summary>

@@ -76,6 +76,18 @@ namespace Telrino.OnTime.DataLayer {
 				Param( "settings", user.Settings.Serialize() ) ) );
 		}
 
+		/// <summary>
+		/// Stores the user's login id, names, e-mail, password hash, sign-in kind and whether active
+		/// or an administrator.
+		/// </summary>
+		public void UpdateUser( User user ) {
+			ExecuteNonQuery( "UPDATE users SET loginid = @login, windowsid = @windows, firstname = @first, lastname = @last, email = @email, password = @password, " +
+				"usewindowsauth = @windowsAuth, isactive = @active, isadmin = @admin WHERE userid = @id",
+				Param( "login", user.LoginId.ToLower() ), Param( "windows", user.WindowsId ), Param( "first", user.FirstName ),
+				Param( "last", user.LastName ), Param( "email", user.Email ), Param( "password", user.Password ),
+				Param( "windowsAuth", user.UseWindowsAuth ), Param( "active", user.IsActive ), Param( "admin", user.IsAdmin ), Param( "id", user.UserId ) );
+		}
+
 		private User GetUser( string sql, params Npgsql.NpgsqlParameter[] parameters ) {
 			DataTable table = GetDataSet( sql, parameters ).Tables[0];
 			if( table.Rows.Count == 0 ) {
