@@ -43,8 +43,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			User user = VsDb.AddUser(isAdmin);
 			foreach (SecuredProjectFeatures right in rights)
 			{
-				Db.ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
-					Param("u", user.UserId), Param("p", _project), Param("f", (int)right));
+				VsDb.Grant(user, _project, right);
 			}
 			return user;
 		}
@@ -55,7 +54,6 @@ namespace Telrino.Tests.OnTimeVSNet
 			PaneHost host = new PaneHost("Host=127.0.0.1;Port=1;Database=none;Username=none;Password=none;Timeout=2");
 			host.Open();
 			user.Settings.AddInSettings.SelectedProjectId = _project;
-			new Users(Con).UpdateUserSettings(user);
 			host.SignIn(user);
 			return host;
 		}
@@ -77,12 +75,6 @@ namespace Telrino.Tests.OnTimeVSNet
 		{
 			Select(host, name);
 			host.Call("itemsListView_DoubleClick", host.Field<ColumnOrderListView>("itemsListView"), EventArgs.Empty);
-			host.Settle();
-		}
-
-		private static void Press(PaneHost host, string button)
-		{
-			host.Field<TD.SandBar.ToolBar>("toolBar").PerformClick(host.Field<ToolbarItemBase>(button));
 			host.Settle();
 		}
 
@@ -252,9 +244,9 @@ namespace Telrino.Tests.OnTimeVSNet
 				AnswerName(host, "AddEditDefectForm", "new d");
 				AnswerName(host, "AddEditFeatureForm", "new f");
 				AnswerName(host, "AddEditTaskForm", "new t");
-				Press(host, "addDefectButtonItem");
-				Press(host, "addFeatureButtonItem");
-				Press(host, "addTaskButtonItem");
+				host.Press("addDefectButtonItem");
+				host.Press("addFeatureButtonItem");
+				host.Press("addTaskButtonItem");
 
 				Assert.Equal(new[] { "d", "f", "new d", "new f", "new t", "t" }, Names(host));
 				Assert.Equal("Vera Sand", new Defects(Con).GetByProjectIdWithNames(_project).Tables[0].Select("[Name] = 'new d'").Single()["ReportedByName"]);
@@ -270,10 +262,10 @@ namespace Telrino.Tests.OnTimeVSNet
 				DoubleClick(host, "d");
 				AnswerName(host, "AddEditFeatureForm", "f edited");
 				Select(host, "f");
-				Press(host, "editButtonItem");
+				host.Press("editButtonItem");
 				AnswerName(host, "AddEditTaskForm", "t edited");
 				Select(host, "t");
-				Press(host, "editButtonItem");
+				host.Press("editButtonItem");
 
 				Assert.Equal(new[] { "d edited", "f edited", "t edited" }, Names(host));
 			}
@@ -286,7 +278,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				List<string> boxes = AnswerBoxes(host, DialogResult.No);
 				Select(host, "t");
-				Press(host, "deleteButtonItem");
+				host.Press("deleteButtonItem");
 				Assert.Equal(new[] { Box(host, "confirmDelete", "confirmDeleteMessage", _task) }, boxes.ToArray());
 				Assert.NotNull(new Tasks(Con).GetByTaskId(_task));
 
@@ -294,7 +286,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				foreach (string name in new[] { "d", "f", "t" })
 				{
 					Select(host, name);
-					Press(host, "deleteButtonItem");
+					host.Press("deleteButtonItem");
 				}
 				Assert.Empty(Names(host));
 				Assert.False(Enabled(host, "deleteButtonItem"));
@@ -312,9 +304,9 @@ namespace Telrino.Tests.OnTimeVSNet
 				DoubleClick(host, "f");
 				// the button is off; the action itself refuses as well
 				Assert.False(Enabled(host, "deleteButtonItem"));
-				Press(host, "deleteButtonItem");
+				host.Press("deleteButtonItem");
 				Select(host, "d");
-				Press(host, "deleteButtonItem");
+				host.Press("deleteButtonItem");
 
 				string denied = Box(host, "permissionDenied", "permissionDeniedMessage");
 				Assert.Equal(new[] { denied, denied, denied, denied }, boxes.ToArray());

@@ -24,7 +24,6 @@ namespace Telrino.Tests.OnTimeVSNet
 			PaneHost host = new PaneHost("Host=127.0.0.1;Port=1;Database=none;Username=none;Password=none;Timeout=2");
 			host.Open();
 			set(user.Settings.AddInSettings);
-			new Users(PaneHost.TestConString).UpdateUserSettings(user);
 			host.SignIn(user);
 			return host;
 		}
@@ -32,18 +31,6 @@ namespace Telrino.Tests.OnTimeVSNet
 		private static string[] Names(PaneHost host)
 		{
 			return host.Field<ColumnOrderListView>("itemsListView").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
-		}
-
-		private static void Press(PaneHost host, string item)
-		{
-			host.Field<TD.SandBar.ToolBar>("toolBar").PerformClick(host.Field<ToolbarItemBase>(item));
-			host.Settle();
-		}
-
-		private static void Grant(User user, int project, SecuredProjectFeatures right)
-		{
-			Db.ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
-				DataAccess.Param("u", user.UserId), DataAccess.Param("p", project), DataAccess.Param("f", (int)right));
 		}
 
 		private static int AddFilter(string name, FilterTypes type, bool isPrivate, int userId, string expression)
@@ -69,9 +56,9 @@ namespace Telrino.Tests.OnTimeVSNet
 			User user = VsDb.AddUser();
 			foreach (int p in new[] { top, sub, other })
 			{
-				Grant(user, p, SecuredProjectFeatures.ViewDefects);
+				VsDb.Grant(user, p, SecuredProjectFeatures.ViewDefects);
 			}
-			Grant(user, top, SecuredProjectFeatures.ViewFeatures);
+			VsDb.Grant(user, top, SecuredProjectFeatures.ViewFeatures);
 			Defect(top, "d top"); Defect(sub, "d sub"); Defect(hidden, "d hidden"); Defect(other, "d other");
 			Feature(top, "f top"); Feature(sub, "f sub");
 
@@ -123,7 +110,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				Assert.Equal(7, field.Items.Count);
 				field.SelectedIndex = 4;
 				host.Field<ComboBoxItem>("searchComboBoxItem").ComboBox.Text = "needle";
-				Press(host, "searchButtonItem");
+				host.Press("searchButtonItem");
 
 				AddInSettings settings = host.Field<User>("_currentUser").Settings.AddInSettings;
 				Assert.Equal("[Notes]", settings.SearchField);
@@ -140,7 +127,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			using (PaneHost host = Open(VsDb.AddUser(true), s => { s.SelectedProjectId = top; s.SearchString = "one"; s.SortString = "[Name]"; }))
 			{
 				Assert.Equal(new[] { "one" }, Names(host));
-				Press(host, "clearSearchButtonItem");
+				host.Press("clearSearchButtonItem");
 				Assert.Equal("", host.Field<User>("_currentUser").Settings.AddInSettings.SearchString);
 				Assert.Equal(new[] { "one", "two" }, Names(host));
 			}
@@ -178,7 +165,7 @@ namespace Telrino.Tests.OnTimeVSNet
 					columns.SetItemChecked(8, true);
 					Click(f, "okButton");
 				};
-				Press(host, "columnsButtonItem");
+				host.Press("columnsButtonItem");
 
 				ListView list = host.Field<ColumnOrderListView>("itemsListView");
 				Assert.Equal(0, list.Columns[2].Width);
@@ -196,11 +183,11 @@ namespace Telrino.Tests.OnTimeVSNet
 		{
 			using (PaneHost host = Open(VsDb.AddUser(true), s => s.SelectedProjectId = 0))
 			{
-				Press(host, "manageProjectsButtonItem");
+				host.Press("manageProjectsButtonItem");
 				Assert.True(host.Field<User>("_currentUser").Settings.AddInSettings.ShowManageProjects);
 				Assert.True(host.Field<GroupBox>("projectsGroupBox").Visible);
 				Assert.False(host.Field<ComboBoxItem>("projectsComboBoxItem").Visible);
-				Press(host, "manageProjectsButtonItem");
+				host.Press("manageProjectsButtonItem");
 				Assert.False(host.Field<GroupBox>("projectsGroupBox").Visible);
 				Assert.True(host.Field<ComboBoxItem>("projectsComboBoxItem").Visible);
 			}
@@ -249,7 +236,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				foreach (string[] search in new[] { new[] { "50%", "it's 50%" }, new[] { "'s", "it's 50%" }, new[] { "[b]*", "a[b]*c" }, new[] { "*", "a[b]*c" } })
 				{
 					text.Text = search[0];
-					Press(host, "searchButtonItem");
+					host.Press("searchButtonItem");
 					Assert.Equal(new[] { search[1] }, Names(host));
 				}
 			}
@@ -261,7 +248,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			int top = VsDb.AddProject(VsDb.Unique("rights"), 0), sub = VsDb.AddProject("sub", top);
 			Defect(top, "d top"); Defect(sub, "d sub"); Feature(sub, "f sub");
 			User every = VsDb.AddUser();
-			Grant(every, 0, SecuredProjectFeatures.ViewDefects);
+			VsDb.Grant(every, 0, SecuredProjectFeatures.ViewDefects);
 			using (PaneHost host = Open(every, s => { s.SelectedProjectId = top; s.SortString = "[Name]"; }))
 			{
 				Assert.Equal(new[] { "d sub", "d top" }, Names(host));

@@ -112,8 +112,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				new Users(PaneHost.TestConString).GetByUserId(user.UserId).Permissions.SetFeatureAccess(SecuredFeatures.ManageUsers, true);
 				host.Call("RefreshToolbar");
 				Assert.False(users.Enabled);
-				host.Field<TD.SandBar.ToolBar>("toolBar").PerformClick(host.Field<TD.SandBar.ButtonItem>("refreshButtonItem"));
-				host.Settle();
+				host.Press("refreshButtonItem");
 				Assert.True(users.Enabled);
 			}
 		}

@@ -96,11 +96,12 @@ namespace Telrino.Tests.OnTimeVSNet
 
 		/// <summary>
 		/// What LoadControl does once the checks have passed, for a user the test made (the tests begin behind
-		/// the product check, which refuses here): the settings point at the test database, the thread principal
-		/// is named by the user id, and the data are loaded and filled in.
+		/// the product check, which refuses here): the user's settings are stored, the settings point at the test
+		/// database, the thread principal is named by the user id, and the data are loaded and filled in.
 		/// </summary>
 		public void SignIn(User user)
 		{
+			new Users(TestConString).UpdateUserSettings(user);
 			AppSettings settings = Field<AppSettings>("_settings");
 			settings.ConString = TestConString;
 			AppDomain.CurrentDomain.SetData("AppSettings", settings);
@@ -109,6 +110,15 @@ namespace Telrino.Tests.OnTimeVSNet
 			Call("SetSettings");
 			Call("RefreshData");
 			Call("RefreshControls");
+			Settle();
+		}
+
+		/// <summary>
+		/// Clicks an item of one of the control's toolbars and waits for what it starts.
+		/// </summary>
+		public void Press(string item, string toolBar = "toolBar")
+		{
+			Field<TD.SandBar.ToolBar>(toolBar).PerformClick(Field<TD.SandBar.ToolbarItemBase>(item));
 			Settle();
 		}
 

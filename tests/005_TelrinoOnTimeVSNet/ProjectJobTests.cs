@@ -24,19 +24,12 @@ namespace Telrino.Tests.OnTimeVSNet
 		{
 			foreach (int project in viewable)
 			{
-				Grant(user, project, SecuredProjectFeatures.ViewDefects);
+				VsDb.Grant(user, project, SecuredProjectFeatures.ViewDefects);
 			}
 			user.Settings.ShowInactiveProjects = showInactive;
 			user.Settings.AddInSettings.SelectedProjectId = selected;
-			new Users(PaneHost.TestConString).UpdateUserSettings(user);
 			host.Open();
 			host.SignIn(user);
-		}
-
-		private static void Grant(User user, int project, SecuredProjectFeatures feature)
-		{
-			new DataAccess(PaneHost.TestConString).ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
-				DataAccess.Param("u", user.UserId), DataAccess.Param("p", project), DataAccess.Param("f", (int)feature));
 		}
 
 		private static string[] ComboTexts(PaneHost host)
@@ -57,12 +50,6 @@ namespace Telrino.Tests.OnTimeVSNet
 		private static TreeNode Find(TreeNodeCollection nodes, int project)
 		{
 			return nodes.Cast<TreeNode>().Select(tn => (int)tn.Tag == project ? tn : Find(tn.Nodes, project)).FirstOrDefault(tn => tn != null);
-		}
-
-		private static void Click(PaneHost host, string toolBar, string item)
-		{
-			host.Field<TD.SandBar.ToolBar>(toolBar).PerformClick(host.Field<ToolbarItemBase>(item));
-			host.Settle();
 		}
 
 		/// <summary>Types a label into the tree's edit box and ends the edit, as Enter does.</summary>
@@ -134,7 +121,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				int parent = VsDb.AddProject(VsDb.Unique("parent"), 0);
 				SignIn(host, VsDb.AddUser(true), parent, false);
-				Click(host, "projectsToolBar", "addProjectButtonItem");
+				host.Press("addProjectButtonItem", "projectsToolBar");
 				string name = VsDb.Unique("added");
 				TypeLabel(host, name);
 
@@ -155,7 +142,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				int parent = VsDb.AddProject(VsDb.Unique("parent"), 0);
 				SignIn(host, VsDb.AddUser(true), parent, false);
-				Click(host, "projectsToolBar", "addProjectButtonItem");
+				host.Press("addProjectButtonItem", "projectsToolBar");
 				Assert.False(host.Field<ButtonItem>("addProjectButtonItem").Enabled);
 				PaneHost.Pump(100);
 				// Esc in the edit box
@@ -175,7 +162,7 @@ namespace Telrino.Tests.OnTimeVSNet
 			{
 				int project = VsDb.AddProject(VsDb.Unique("old"), 0);
 				SignIn(host, VsDb.AddUser(true), project, false);
-				Click(host, "projectsToolBar", "editProjectButtonItem");
+				host.Press("editProjectButtonItem", "projectsToolBar");
 				string name = VsDb.Unique("renamed");
 				TypeLabel(host, name);
 
@@ -194,16 +181,16 @@ namespace Telrino.Tests.OnTimeVSNet
 				SignIn(host, VsDb.AddUser(true), parent, false);
 				Projects projects = new Projects();
 				host.Answers["MessageBoxForm"] = f => f.DialogResult = DialogResult.OK;
-				Click(host, "projectsToolBar", "deleteProjectButtonItem");
+				host.Press("deleteProjectButtonItem", "projectsToolBar");
 				Assert.NotNull(projects.GetByProjectId(parent));
 
 				host.Field<DataTreeView>("projectsTreeView").SelectedNode = Node(host, child);
 				host.Settle();
 				host.Answers["MessageBoxForm"] = f => f.DialogResult = DialogResult.No;
-				Click(host, "projectsToolBar", "deleteProjectButtonItem");
+				host.Press("deleteProjectButtonItem", "projectsToolBar");
 				Assert.NotNull(projects.GetByProjectId(child));
 				host.Answers["MessageBoxForm"] = f => f.DialogResult = DialogResult.Yes;
-				Click(host, "projectsToolBar", "deleteProjectButtonItem");
+				host.Press("deleteProjectButtonItem", "projectsToolBar");
 
 				Assert.Null(projects.GetByProjectId(child));
 				Assert.Null(Node(host, child));
@@ -248,11 +235,11 @@ namespace Telrino.Tests.OnTimeVSNet
 				string name = VsDb.Unique("status");
 				new DataAccess(PaneHost.TestConString).ExecuteNonQuery("INSERT INTO statustypes (name) VALUES (@n)", DataAccess.Param("n", name));
 				int later = VsDb.AddProject(VsDb.Unique("later"), 0);
-				Grant(user, later, SecuredProjectFeatures.ViewDefects);
+				VsDb.Grant(user, later, SecuredProjectFeatures.ViewDefects);
 				new Defects(PaneHost.TestConString).AddDefect(new Defect { Name = "later defect", ProjectId = later });
 				Assert.Null(Node(host, later));
 
-				Click(host, "toolBar", "refreshButtonItem");
+				host.Press("refreshButtonItem");
 				Assert.NotNull(Node(host, later));
 				Assert.Contains("later defect", ListNames(host));
 				Assert.Single(new StatusTypes().GetAllDataSet().Tables[0].Select("Name = '" + name + "'"));
@@ -273,7 +260,7 @@ namespace Telrino.Tests.OnTimeVSNet
 				bool granted = grantOn >= 0;
 				foreach (SecuredProjectFeatures f in granted ? new[] { SecuredProjectFeatures.AddProject, SecuredProjectFeatures.EditProject, SecuredProjectFeatures.DeleteProject } : new SecuredProjectFeatures[0])
 				{
-					Grant(user, grantOn == 0 ? 0 : project, f);
+					VsDb.Grant(user, grantOn == 0 ? 0 : project, f);
 				}
 				SignIn(host, user, project, false, project);
 

@@ -33,15 +33,8 @@ namespace Telrino.Tests.OnTimeVSNet
 			user.Settings.AddInSettings.SelectedProjectId = project;
 			user.Settings.AddInSettings.ShowQuickAdd = showQuickAdd;
 			user.Settings.AddInSettings.ShowCompletedTasks = showCompleted;
-			new Users(PaneHost.TestConString).UpdateUserSettings(user);
 			host.SignIn(user);
 			return user;
-		}
-
-		private static void Click(PaneHost host, string button)
-		{
-			host.Field<TD.SandBar.ToolBar>("toolBar").PerformClick(host.Field<ButtonItem>(button));
-			host.Settle();
 		}
 
 		private static void Enter(PaneHost host, string box)
@@ -95,12 +88,12 @@ namespace Telrino.Tests.OnTimeVSNet
 				GroupBox row = host.Field<GroupBox>("quickAddGroupBox");
 				Assert.False(row.Visible);
 
-				Click(host, "toggleQuickAddButtonItem");
+				host.Press("toggleQuickAddButtonItem");
 				Assert.True(row.Visible);
 				Assert.True(host.Field<ButtonItem>("toggleQuickAddButtonItem").Checked);
 				Assert.True(host.Field<User>("_currentUser").Settings.AddInSettings.ShowQuickAdd);
 
-				Click(host, "toggleQuickAddButtonItem");
+				host.Press("toggleQuickAddButtonItem");
 				Assert.False(row.Visible);
 				Assert.False(host.Field<ButtonItem>("toggleQuickAddButtonItem").Checked);
 			}
@@ -174,12 +167,12 @@ namespace Telrino.Tests.OnTimeVSNet
 				SignIn(host, project, false, false);
 				Assert.Equal(1, List(host).Items.Count);
 
-				Click(host, "toggleCompletedTuttonItem");
+				host.Press("toggleCompletedTuttonItem");
 				Assert.Equal(2, List(host).Items.Count);
 				Assert.True(host.Field<ButtonItem>("toggleCompletedTuttonItem").Checked);
 				Assert.Equal(2, host.Field<DataSet>("_tasks").Tables[0].Rows.Count);
 
-				Click(host, "toggleCompletedTuttonItem");
+				host.Press("toggleCompletedTuttonItem");
 				Assert.Equal(1, List(host).Items.Count);
 				Assert.Equal("open", List(host).Items[0].SubItems[1].Text);
 				Assert.False(host.Field<ButtonItem>("toggleCompletedTuttonItem").Checked);

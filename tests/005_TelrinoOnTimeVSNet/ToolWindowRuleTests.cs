@@ -233,7 +233,6 @@ namespace Telrino.Tests.OnTimeVSNet
 				User admin = VsDb.AddUser(true);
 				admin.Settings.AddInSettings.SelectedProjectId = project;
 				admin.Settings.AddInSettings.SortString = "[Name] DESC";
-				new Users(PaneHost.TestConString).UpdateUserSettings(admin);
 				host.SignIn(admin);
 
 				ListView list = host.Field<ColumnOrderListView>("itemsListView");
@@ -257,7 +256,6 @@ namespace Telrino.Tests.OnTimeVSNet
 					"INSERT INTO defects (name, projectid) SELECT 'd' || i, @p FROM generate_series(1, 300) i", DataAccess.Param("p", project));
 				User admin = VsDb.AddUser(true);
 				admin.Settings.AddInSettings.SelectedProjectId = project;
-				new Users(PaneHost.TestConString).UpdateUserSettings(admin);
 				host.SignIn(admin);
 
 				// Mono wraps an Abort landing in a DataRow store in an ArgumentException; unhandled, it ended the process.

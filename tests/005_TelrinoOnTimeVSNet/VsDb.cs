@@ -29,6 +29,13 @@ namespace Telrino.Tests.OnTimeVSNet
 			return new Users(PaneHost.TestConString).GetByUserId(user.UserId);
 		}
 
+		/// <summary>The user's right on the feature for the project (0 = every project).</summary>
+		public static void Grant(User user, int project, SecuredProjectFeatures feature)
+		{
+			new DataAccess(PaneHost.TestConString).ExecuteNonQuery("INSERT INTO userprojectpermissions (userid, projectid, feature) VALUES (@u, @p, @f)",
+				DataAccess.Param("u", user.UserId), DataAccess.Param("p", project), DataAccess.Param("f", (int)feature));
+		}
+
 		public static int AddProject(string name, int parentId)
 		{
 			return Convert.ToInt32(new DataAccess(PaneHost.TestConString).ExecuteScalar(
